@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class ChatCard : MonoBehaviour {
+    public Image suit;
+    public Text value;
+}
