@@ -3,7 +3,7 @@ using UnityEngine;
 using System.Linq;
 using System;
 using UnityEngine.UI;
-using Utils;
+using static Utils;
 
 public class CardEvaluationManager : MonoBehaviour
 {

@@ -531,7 +531,7 @@ public class GameStateManager : MonoBehaviour ,IPunObservable {
         }
         if (PlayerInfo.instance.thisPlayer != null)
         {
-            if (PlayerInfo.instance.isMyTurn && GameplayUI.instance.raiseButtonCommandText.text == "BET")
+            if (PlayerInfo.instance.IsMyTurn && GameplayUI.instance.raiseButtonCommandText.text == "BET")
             {
                 PlayerInfo.instance.thisPlayer.GetComponent<PlayerActionManager>().RaiseAmount();
             }

@@ -1,11 +1,10 @@
-using DG.Tweening;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using Utils;
+using static Utils;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 public class PlayerManager : Photon.MonoBehaviour
@@ -470,9 +469,9 @@ public class PlayerManager : Photon.MonoBehaviour
                 }
                 else
                 {
-                    if (lowest > toCheckPlayer.sequenceID)
+                    if (lowest > toCheckPlayer.SequenceID)
                     {
-                        lowest = toCheckPlayer.sequenceID;
+                        lowest = toCheckPlayer.SequenceID;
                         indexNum = i;
                     }
                 }

@@ -18,7 +18,7 @@ public class PlayerRoleButtonManager : MonoBehaviour {
 	/// <summary>  
 	/// Method For Activating Or Deactivating The Small Blind and Big Blind Button  
 	/// </summary>
-	public void ActivateBlindButtons (bool isActive, int index)
+	public void ActivateBlindButtons (bool isActive, int index = 0)
 	{
 		playerRoleButtons [index].SetActive (isActive);
 	}

@@ -1,0 +1,18 @@
+// Stand-in for the device's share sheet plug-in.
+using System;
+using UnityEngine;
+
+public class GeneralSharing : MonoBehaviour
+{
+    public static GeneralSharing _instance;
+
+    void Awake()
+    {
+        _instance = this;
+    }
+
+    public void OnShareSimpleText(string title, string text)
+    {
+        throw new NotImplementedException("issue 7");
+    }
+}
