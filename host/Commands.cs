@@ -84,8 +84,9 @@ namespace Host
             return parent == null ? go.name : PathOf(parent.gameObject) + "/" + go.name;
         }
 
-        // The active pages, every text, input, slider and loading bar on the screen, and what the
-        // audio sources play (with the effects played since the last show).
+        // The active pages, every text, input, slider and loading bar on the screen, the buttons
+        // that can't be pressed, partly filled images (the turn timers), the animations played, and
+        // what the audio sources play (with the effects played since the last show).
         public static string Show()
         {
             StringBuilder screen = new StringBuilder("== show\n");
@@ -108,6 +109,18 @@ namespace Host
                     if (c is Text && ((Text)c).enabled)
                     {
                         screen.Append("text " + at + ((Text)c).text.Replace("\n", "\\n") + "\n");
+                    }
+                    else if (c is Button && (!((Button)c).enabled || !((Button)c).interactable))
+                    {
+                        screen.Append("button " + at + (((Button)c).enabled ? "not interactable" : "disabled") + "\n");
+                    }
+                    else if (c is Image && ((Image)c).enabled && ((Image)c).fillAmount < 1f)
+                    {
+                        screen.Append("image " + at + ((Image)c).fillAmount.ToString("P0") + " full\n");
+                    }
+                    else if (c is Animation && ((Animation)c).playing != null)
+                    {
+                        screen.Append("animation " + at + ((Animation)c).playing + "\n");
                     }
                     else if (c is InputField)
                     {

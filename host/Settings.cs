@@ -13,6 +13,7 @@ namespace Host
         public string prefs = "PlayerPrefs.txt";
         public float speed = 1f;
         public string log;
+        public string image;
 
         public static Settings Parse(string[] args)
         {
@@ -28,6 +29,7 @@ namespace Host
                     case "prefs": settings.prefs = value; break;
                     case "speed": settings.speed = float.Parse(value, CultureInfo.InvariantCulture); break;
                     case "log": settings.log = value; break;
+                    case "image": settings.image = value; break;
                     default: throw new ArgumentException("Unknown setting: " + arg);
                 }
             }
@@ -38,6 +40,7 @@ namespace Host
         {
             LogInManager.serverPath = server;
             PlayerPrefs.path = prefs;
+            ImageVideoContactPicker.AndroidPicker.imagePath = image;
             PhotonNetwork.PhotonServerSettings.ServerAddress = photon.Split(':')[0];
             PhotonNetwork.PhotonServerSettings.ServerPort = int.Parse(photon.Split(':')[1]);
             if (log != null)

@@ -1,3 +1,4 @@
+using Facebook.Unity;
 using UnityEngine;
 
 /// <summary>
@@ -16,16 +17,24 @@ public class FacebookController : MonoBehaviour
 
     public bool GetLoginStatus()
     {
-        throw new System.NotImplementedException("issue 5");
+        return FB.IsLoggedIn;
     }
 
     public void FBCustomAppRequest(string id)
     {
-        throw new System.NotImplementedException("issue 5");
+        FB.AppRequest("Come and play poker with me!", new[] { id }, OnFacebookResult);
     }
 
     public void FBCustommFeedShare(string id)
     {
-        throw new System.NotImplementedException("issue 5");
+        FB.FeedShare(id, "Poker", OnFacebookResult);
+    }
+
+    void OnFacebookResult(IResult result)
+    {
+        if (result.Error != null)
+        {
+            Debug.LogWarning("Facebook: " + result.Error);
+        }
     }
 }

@@ -467,6 +467,7 @@ public class GameStateManager : MonoBehaviour ,IPunObservable {
     public void PlayerHasFolded(int ID)
     {
         CommonStepsOnActionPerformed(ID, "Fold");
+        PlayerManager.Instance.GetPlayerByID(ID, "SequenceID").GetComponent<ActionManager>().hasFolded = true;
 
         PlayerManager.Instance.GetPlayerByID(ID, "SequenceID").GetComponent<PlayerClass>().ReturnCardToDealer();
     }

@@ -112,7 +112,7 @@ public class PlayerAccountManager : Photon.MonoBehaviour
             gameObject.GetComponent<PlayerClass>().SequenceID = GetSequence();
 
             PlayerManager.Instance.AllPlayers.Add(gameObject);
-            PlayerManager.Instance.playersEnteredTime.Add(gameObject, (int)Time.time);
+            PlayerManager.Instance.playersEnteredTime[gameObject] = (int)Time.time;
         }
         int masterClientID = 0;
         for (int i = 0; i < PlayerManager.Instance.AllPlayers.Count; i++)

@@ -19,7 +19,6 @@ public static class PhotonNetwork
     const byte KindRpc = 2;             // view id, method name, arguments (object[])
     const byte KindSerialize = 3;       // view id, values (object[])
 
-    const float SerializeInterval = 0.1f;
 
     public static bool autoJoinLobby = true;
     public static ServerSettings PhotonServerSettings = new ServerSettings();
@@ -32,7 +31,6 @@ public static class PhotonNetwork
     static bool inRoom;
     static int masterId;
     static int lastViewNumber;
-    static float lastSerializeTime;
     static readonly PhotonPlayer localPlayer = new PhotonPlayer { ID = -1 };
     static readonly SortedDictionary<int, PhotonPlayer> players = new SortedDictionary<int, PhotonPlayer>();
     static readonly List<KeyValuePair<GameObject, int>> networkObjects = new List<KeyValuePair<GameObject, int>>();
@@ -701,7 +699,6 @@ public static class PhotonNetwork
         }
         masterId = master;
         lastViewNumber = 0;
-        lastSerializeTime = Time.time;
     }
 
     static void PlayerLeft(int actor, int newMaster)
@@ -767,14 +764,10 @@ public static class PhotonNetwork
         }
     }
 
+    // Every frame, after the frame's messages: what an owner changed while handling a message goes
+    // out in the same batch as the messages it sent in answer.
     static void SerializeViews()
     {
-        float now = Time.time;
-        if (now >= lastSerializeTime && now - lastSerializeTime < SerializeInterval)
-        {
-            return;
-        }
-        lastSerializeTime = now;
         foreach (PhotonView view in new List<PhotonView>(views.Values))
         {
             if (view == null || view.ObservedComponents == null || view.ObservedComponents.Count == 0 || !view.gameObject.activeInHierarchy || !view.isMine)

@@ -1,4 +1,4 @@
-// Stand-in for the device's share sheet plug-in.
+// Stand-in for the device's share sheet plug-in: it shows what would be shared.
 using System;
 using UnityEngine;
 
@@ -13,6 +13,6 @@ public class GeneralSharing : MonoBehaviour
 
     public void OnShareSimpleText(string title, string text)
     {
-        throw new NotImplementedException("issue 7");
+        Console.WriteLine("Share: " + title + " - " + text);
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the device's video player plug-in.
+// Stand-in for the device's video player plug-in: it reports which file plays.
 using System;
 using UnityEngine;
 
@@ -6,6 +6,6 @@ public class MobileVideoPlayer : MonoBehaviour
 {
     public void StartVideo(string path)
     {
-        throw new NotImplementedException("issue 7");
+        Console.WriteLine("Playing video: " + path);
     }
 }

@@ -516,9 +516,37 @@ namespace UnityEngine
             {
                 suspended--;
             }
+            foreach (GameObject go in objects)
+            {
+                go.components.ForEach(FillEmpty);
+            }
             foreach (GameObject go in roots)
             {
                 RefreshActive(go);
+            }
+        }
+
+        // As the engine's serializer does, a scene or a prefab leaves no serialized string, list or
+        // array null.
+        static void FillEmpty(Component c)
+        {
+            for (Type type = c.GetType(); type != typeof(Component); type = type.BaseType)
+            {
+                foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    Type t = f.FieldType;
+                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsInitOnly && f.GetValue(c) == null)
+                    {
+                        if (t == typeof(string))
+                        {
+                            f.SetValue(c, string.Empty);
+                        }
+                        else if (t.IsArray || t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+                        {
+                            f.SetValue(c, t.IsArray ? Array.CreateInstance(t.GetElementType(), 0) : Activator.CreateInstance(t));
+                        }
+                    }
+                }
             }
         }
 

@@ -48,9 +48,11 @@ namespace UnityEngine
     {
         public List<AnimationClip> clips = new List<AnimationClip>();
         [NonSerialized]
-        string playing;
-        [NonSerialized]
         float endTime;
+
+        // Stand-in only: the clip played last, so the start can show it.
+        [NonSerialized]
+        public string playing;
 
         public void AddClip(AnimationClip clip, string newName)
         {
