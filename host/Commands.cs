@@ -85,7 +85,7 @@ namespace Host
         }
 
         // The active pages, every text, input, slider and loading bar on the screen, the buttons
-        // that can't be pressed, partly filled images (the turn timers), the animations played, and
+        // that can't be pressed, partly filled images (the turn timers), the animations playing, and
         // what the audio sources play (with the effects played since the last show).
         public static string Show()
         {
@@ -118,7 +118,7 @@ namespace Host
                     {
                         screen.Append("image " + at + ((Image)c).fillAmount.ToString("P0") + " full\n");
                     }
-                    else if (c is Animation && ((Animation)c).playing != null)
+                    else if (c is Animation && ((Animation)c).isPlaying)
                     {
                         screen.Append("animation " + at + ((Animation)c).playing + "\n");
                     }

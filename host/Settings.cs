@@ -14,6 +14,7 @@ namespace Host
         public float speed = 1f;
         public string log;
         public string image;
+        public string replays = "Replays";
 
         public static Settings Parse(string[] args)
         {
@@ -30,6 +31,7 @@ namespace Host
                     case "speed": settings.speed = float.Parse(value, CultureInfo.InvariantCulture); break;
                     case "log": settings.log = value; break;
                     case "image": settings.image = value; break;
+                    case "replays": settings.replays = value; break;
                     default: throw new ArgumentException("Unknown setting: " + arg);
                 }
             }
@@ -41,6 +43,7 @@ namespace Host
             LogInManager.serverPath = server;
             PlayerPrefs.path = prefs;
             ImageVideoContactPicker.AndroidPicker.imagePath = image;
+            ScreenRecorder.folder = replays;
             PhotonNetwork.PhotonServerSettings.ServerAddress = photon.Split(':')[0];
             PhotonNetwork.PhotonServerSettings.ServerPort = int.Parse(photon.Split(':')[1]);
             if (log != null)

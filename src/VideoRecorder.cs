@@ -1,4 +1,7 @@
+using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using UnityEngine;
 
 /// <summary>
@@ -26,16 +29,22 @@ public class VideoRecorder : MonoBehaviour
 
     public void StartRecording()
     {
-        throw new System.NotImplementedException("issue 7");
+        ScreenRecorder.StartRecording();
     }
 
+    /// <summary>
+    /// Ends the recording and keeps the replay's details beside its video, in the form
+    /// WriteData.GetVideoDetails reads: "matchName_date_chipsWon".
+    /// </summary>
     public void StopRecording()
     {
-        throw new System.NotImplementedException("issue 7");
+        string path = ScreenRecorder.StopRecording();
+        string date = DateTime.Now.ToString("dd/MM/yyyy HH:mm", CultureInfo.InvariantCulture);
+        File.WriteAllText(Path.ChangeExtension(path, ".txt"), replayStruct.matchName + "_" + date + "_" + replayStruct.chipsWon);
     }
 
     public List<string> GetAllVideosPath()
     {
-        throw new System.NotImplementedException("issue 7");
+        return ScreenRecorder.GetRecordings();
     }
 }

@@ -1,3 +1,5 @@
+using System.IO;
+
 /// <summary>
 /// Keeps the details of each replay beside its video.
 /// </summary>
@@ -5,6 +7,6 @@ public class WriteData
 {
     public static string GetVideoDetails(string path)
     {
-        throw new System.NotImplementedException("issue 7");
+        return File.ReadAllText(Path.ChangeExtension(path, ".txt"));
     }
 }

@@ -66,6 +66,7 @@ internal sealed class RoomServer
     const short ErrorExists = 1, ErrorMissing = 2, ErrorClosed = 3, ErrorFull = 4, ErrorNoMatch = 5, ErrorState = 6;
 
     readonly object gate = new object();
+    public List<Peer> Batch;   // the receivers of what one read is making the server send
     readonly List<Room> rooms = new List<Room>();   // creation order: oldest first
     int nextPeer;
     int nextRoom;
@@ -83,11 +84,14 @@ internal sealed class RoomServer
         Console.Error.WriteLine(DateTime.Now.ToString("HH:mm:ss.fff") + " " + text);
     }
 
-    // Called by a peer's reader with every whole message that arrived in one read.
+    // Called by a peer's reader with every whole message that arrived in one read. What they make
+    // the server send goes to each receiver in one write, as a client's own batch would arrive,
+    // so that the receiver handles it in one frame.
     public void Received(Peer peer, List<object[]> messages)
     {
         lock (gate)
         {
+            Batch = new List<Peer>();
             foreach (object[] message in messages)
             {
                 if (!peer.Closed)
@@ -95,6 +99,9 @@ internal sealed class RoomServer
                     Handle(peer, message);
                 }
             }
+            List<Peer> batched = Batch;
+            Batch = null;
+            batched.ForEach(p => p.Release());
         }
     }
 
@@ -414,6 +421,7 @@ internal sealed class Peer
     readonly RoomServer server;
     readonly Socket socket;
     readonly BlockingCollection<byte[]> outbox = new BlockingCollection<byte[]>();
+    MemoryStream held;
 
     public Peer(RoomServer server, Socket socket, int id)
     {
@@ -430,6 +438,16 @@ internal sealed class Peer
 
     public void Send(byte[] frame)
     {
+        if (server.Batch != null)
+        {
+            if (held == null)
+            {
+                held = new MemoryStream();
+                server.Batch.Add(this);
+            }
+            held.Write(frame, 0, frame.Length);
+            return;
+        }
         try
         {
             outbox.Add(frame);
@@ -438,6 +456,13 @@ internal sealed class Peer
         {
             // The connection is closing.
         }
+    }
+
+    public void Release()
+    {
+        byte[] frames = held.ToArray();
+        held = null;
+        Send(frames);
     }
 
     void ReadLoop()

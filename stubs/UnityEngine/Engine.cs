@@ -301,11 +301,11 @@ namespace UnityEngine
             Component component = obj as Component;
             if (go != null)
             {
-                Transform parent = go.transform.parentTransform;
+                Transform t = go.transform;
                 DestroyTree(go);
-                if (parent != null)
+                if (t.parentTransform != null)
                 {
-                    parent.children.Remove(go.transform);
+                    t.parentTransform.children.Remove(t);
                 }
             }
             else if (component != null && !(component is Transform))
@@ -535,7 +535,7 @@ namespace UnityEngine
                 foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     Type t = f.FieldType;
-                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsInitOnly && f.GetValue(c) == null)
+                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) && f.GetValue(c) == null)
                     {
                         if (t == typeof(string))
                         {
