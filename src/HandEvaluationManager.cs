@@ -475,10 +475,11 @@ public class HandEvaluationManager : MonoBehaviour
     	Utils.VALUE rankValue = evaluatingCards[0].CardValue;
         totalValue = totalValue + (int)rankValue;
         otherCards.Add(evaluatingCards[0]);
-        // Same run scan as the straight flush, ignoring suit. A repeated value breaks the run and
-        // restarts it at the duplicate. A run from value r totals 5r-10.
+        // Same run scan as the straight flush, ignoring suit. A repeated value is passed over. A run
+        // from value r totals 5r-10.
         for(int i=1;i < evaluatingCards.Count;i++)
         {
+            if(evaluatingCards[i].CardValue == evaluatingCards[i-1].CardValue){continue;}
         	rankValue = (Utils.VALUE)((int)rankValue-1);
             totalValue = totalValue+(int)rankValue;
         	if(evaluatingCards[i].CardValue == rankValue)

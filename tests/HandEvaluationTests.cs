@@ -35,6 +35,7 @@ public class HandEvaluationTests
     [InlineData("9C 9D", "9H 4S 4D 2C KD", "FULL_HOUSE")]
     [InlineData("AD 9D", "7D 4D 2D KC 3S", "FLUSH")]
     [InlineData("9C 8D", "7H 6S 5D 2C KD", "STRAIGHT")]
+    [InlineData("9C 8C", "8D 7H 6S 5D KC", "STRAIGHT")]
     [InlineData("QC QD", "QH 8S 5D 2C 3H", "THREE_OF_A_KIND")]
     [InlineData("TC TD", "6H 6S KD 2C 3H", "TWO_PAIR")]
     [InlineData("8C 8D", "AH KS 5D 2C 3H", "ONE_PAIR")]
