@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.Threading;
 using UnityEngine;
 
@@ -12,6 +13,7 @@ namespace Host
     {
         public static int Main(string[] args)
         {
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
             Settings settings = Settings.Parse(args);
             settings.Apply();
             Scenes.Register();

@@ -221,6 +221,7 @@ namespace Host
 
             Transform buttons = Add(page, "RoleButtons").transform;
             roleButtons.playerRoleButtons = new[] { Picture(buttons, "DealerButton", false).gameObject, Picture(buttons, "SmallBlindButton", false).gameObject, Picture(buttons, "BigBlindButton", false).gameObject };
+            Label(roleButtons.playerRoleButtons[0].transform, "Text", "D");
 
             cardManager.backButtonObject = Click(page, "BackButton", "Back", ui, "Back").gameObject;
             ui.waitingMessage = Label(page, "WaitingMessage", "Waiting for other players");
@@ -529,6 +530,7 @@ namespace Host
             panel.anim = Clips(panel.gameObject, 0.3f, "PanelEnter", "PanelExit");
             panel.panelEnterAnimationClip = panel.anim.clips[0];
             panel.panelExitAnimationClip = panel.anim.clips[1];
+            panel.panelExitAnimationClip.endsInactive = true;
             return panel.transform;
         }
 

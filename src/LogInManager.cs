@@ -94,7 +94,10 @@ public class LogInManager : MonoBehaviour
         UIManager.Instance.loginPanel.SetActive(false);
 
         LeaderboardManager._instance.StartCoroutine(LeaderboardManager._instance.GetLeaderBoardByUID());
-        AchivementManager._instance.StartCoroutine(AchivementManager._instance.GetUserAchivement());
+        yield return AchivementManager._instance.StartCoroutine(AchivementManager._instance.GetUserAchivement());
+
+        // The server keeps what the player gave to charity with the donation achievement.
+        LeaderboardManager._instance.totalCharity = AchivementManager._instance.allAchivements[(int)AchivementManager.AchivementType.CalculateDonatedCoins].value;
     }
 
     public void UpdatePicture(string imgPath)

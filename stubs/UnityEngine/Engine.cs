@@ -39,6 +39,7 @@ namespace UnityEngine
         static readonly List<Routine> routines = new List<Routine>();
         static readonly List<Invocation> invocations = new List<Invocation>();
         static readonly List<KeyValuePair<Object, double>> pendingDestroy = new List<KeyValuePair<Object, double>>();
+        static readonly List<KeyValuePair<double, Action>> timers = new List<KeyValuePair<double, Action>>();
         static readonly List<KeyValuePair<string, Action>> scenes = new List<KeyValuePair<string, Action>>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         static int suspended;
@@ -281,6 +282,12 @@ namespace UnityEngine
         internal static void Invoke(MonoBehaviour owner, string method, float time)
         {
             invocations.Add(new Invocation { owner = owner, method = method, time = now + time });
+        }
+
+        // What a clip does to its object when it ends.
+        internal static void After(float seconds, Action action)
+        {
+            timers.Add(new KeyValuePair<double, Action>(now + seconds, action));
         }
 
         internal static void Destroy(Object obj, float t)
@@ -591,6 +598,13 @@ namespace UnityEngine
                     Call(i.owner, i.method);
                 }
             }
+            foreach (KeyValuePair<double, Action> timer in timers.ToArray())
+            {
+                if (timer.Key <= now && timers.Remove(timer))
+                {
+                    timer.Value();
+                }
+            }
             foreach (KeyValuePair<Object, double> pending in pendingDestroy.ToArray())
             {
                 if (pending.Value <= now && pendingDestroy.Remove(pending))
@@ -621,6 +635,7 @@ namespace UnityEngine
             routines.Clear();
             invocations.Clear();
             pendingDestroy.Clear();
+            timers.Clear();
             scenes.Clear();
             Resources.Clear();
             pendingScene = null;

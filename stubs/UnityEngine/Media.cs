@@ -42,6 +42,9 @@ namespace UnityEngine
     public class AnimationClip : Object
     {
         public float length = 1f;
+        // Stand-in only: the clip ends with its object inactive, as a clip that keys the object's
+        // active state does.
+        public bool endsInactive;
     }
 
     public class Animation : Behaviour
@@ -70,6 +73,16 @@ namespace UnityEngine
             }
             playing = animation;
             endTime = Time.time + clip.length;
+            if (clip.endsInactive)
+            {
+                Engine.After(clip.length, () =>
+                {
+                    if (this && playing == animation)
+                    {
+                        gameObject.SetActive(false);
+                    }
+                });
+            }
             return true;
         }
 
