@@ -1,6 +1,6 @@
 // The player's input, typed: click a button, type into an input field, set a slider, pick a
 // dropdown option, and show what is on the screen. An object is named by its path from a root
-// object, or by the end of that path when only one object fits.
+// object, or by the end of that path when only one object fits; "#n" picks the n-th that fits.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -39,10 +39,16 @@ namespace Host
         // Does what a player's touch would do, unless the player could not reach the object.
         static string Use<T>(string path, Action<T> use, string done) where T : Selectable
         {
-            List<GameObject> found = Find(path);
+            int hash = path.LastIndexOf('#');
+            int pick = hash > 0 ? int.Parse(path.Substring(hash + 1)) : 0;
+            List<GameObject> found = Find(hash > 0 ? path.Substring(0, hash) : path);
+            if (pick > 0)
+            {
+                found = found.Count >= pick ? found.GetRange(pick - 1, 1) : new List<GameObject>();
+            }
             if (found.Count != 1)
             {
-                return found.Count == 0 ? "no object " + path : "more than one object fits " + path + ": " + string.Join(", ", found.ConvertAll(PathOf));
+                return found.Count == 0 ? "no object " + path : "more than one object fits " + path + " (add #1, #2... to pick one): " + string.Join(", ", found.ConvertAll(PathOf));
             }
             T control = found[0].GetComponent<T>();
             string why = control == null ? "it is not a " + typeof(T).Name

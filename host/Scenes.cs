@@ -187,8 +187,7 @@ namespace Host
 
         void Table(Transform page)
         {
-            Add(page, "PlayerHolder");
-            playerManager.allPlayerParentTransform = page.Find("PlayerHolder");
+            playerManager.allPlayerParentTransform = Add(canvas, "PlayerHolder").transform;
             playerManager.playerPrefab = PlayerPrefab();
             Transform seats = Add(page, "Seats").transform;
             playerManager.playerHolder = new Transform[Utils.MAX_CHAIR];

@@ -13,7 +13,7 @@ public class PlayerClass : Photon.MonoBehaviour, IPunObservable
     public bool isMasterClient;
     public int masterClientID;
     public bool isJoined;
-    public bool isEnoughMoneyAvailable;
+    public bool isEnoughMoneyAvailable = true;
     public bool isInitialized;
     public bool isTurnCompleted;
     public Utils.PlayerRole pRole;

@@ -257,6 +257,7 @@ public class TournamentManager : MonoBehaviour {
     {
         txt.text = string.Empty;
         passwordVerifyPanel.SetActive(false);
+        Back();
     }
 
     public void CreateTournament()
@@ -283,7 +284,7 @@ public class TournamentManager : MonoBehaviour {
             selectedTournament = new TournamentUIData();
             selectedTournament.buyIn = int.Parse(tournamentCost.text);
             selectedTournament.tName = tournamentName.text.Trim();
-            selectedTournament.tPassword = tPassword;
+            selectedTournament.tPassword = password;
             selectedTournament.gamePlayTime = currentGamePlayTime;
 
             CalculateCharityChips(true);

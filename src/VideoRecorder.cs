@@ -34,13 +34,17 @@ public class VideoRecorder : MonoBehaviour
 
     /// <summary>
     /// Ends the recording and keeps the replay's details beside its video, in the form
-    /// WriteData.GetVideoDetails reads: "matchName_date_chipsWon".
+    /// WriteData.GetVideoDetails reads: "matchName_date_chipsWon". A tournament discarded after
+    /// its prep time was never recorded, so it leaves no replay.
     /// </summary>
     public void StopRecording()
     {
         string path = ScreenRecorder.StopRecording();
-        string date = DateTime.Now.ToString("dd/MM/yyyy HH:mm", CultureInfo.InvariantCulture);
-        File.WriteAllText(Path.ChangeExtension(path, ".txt"), replayStruct.matchName + "_" + date + "_" + replayStruct.chipsWon);
+        if (path != null)
+        {
+            string date = DateTime.Now.ToString("dd/MM/yyyy HH:mm", CultureInfo.InvariantCulture);
+            File.WriteAllText(Path.ChangeExtension(path, ".txt"), replayStruct.matchName + "_" + date + "_" + replayStruct.chipsWon);
+        }
     }
 
     public List<string> GetAllVideosPath()

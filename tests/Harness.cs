@@ -41,15 +41,20 @@ public class Servers : IDisposable
         return http.PostAsync(web + endpoint, form).Result.Content.ReadAsStringAsync().Result;
     }
 
-    // Starts the server built with the tests (its own bin folder, same configuration) on a free port.
-    int Run(string project, string ready, string args)
+    // The server built with the tests: its own bin folder, same configuration.
+    public static string Dll(string project)
     {
         DirectoryInfo bin = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd('/', '\\'));
-        string dll = Path.Combine(bin.Parent.Parent.Parent.Parent.FullName, project, "bin", bin.Parent.Name, bin.Name, Path.GetFileName(project) + ".dll");
+        return Path.Combine(bin.Parent.Parent.Parent.Parent.FullName, project, "bin", bin.Parent.Name, bin.Name, Path.GetFileName(project) + ".dll");
+    }
+
+    // Starts a server on a free port.
+    int Run(string project, string ready, string args)
+    {
         for (int attempt = 0; ; attempt++)
         {
             int port = FreePort();
-            Process server = Spawn(dll, "--port " + port + " " + args);
+            Process server = Spawn(Dll(project), "--port " + port + " " + args);
             running.Add(server);
             var line = server.StandardOutput.ReadLineAsync();
             if (line.Wait(20000) && line.Result != null && line.Result.StartsWith(ready))

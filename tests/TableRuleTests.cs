@@ -150,6 +150,28 @@ public class TableRuleTests
         Assert.Equal("1000 ALL IN", steps[25]);
     }
 
+    [Fact]
+    public void ABlindSeatActsOnlyInATurnAfterTheOneItsBlindWasPostedIn()
+    {
+        PlayerClass player = Sit(1000, null, Utils.PlayerRole.BIG_BLIND);
+        Sit(1000);
+        PlayerInfo.instance.thisPlayer = player;
+        Game.Frames(1);
+        GameStateManager.instance.eCurrentState = Utils.GameStateMachine.ROUND_IN_PROGRESS;
+        player.GetComponent<PlayerTurn>().isMyTurn = true;
+        PlayerInfo.instance.IsMyTurn = true;
+        PlayerInfo.instance.isAutomaticCallDone = true;
+
+        Game.Do("click Check_Button");
+        bool beforeBlind = player.isTurnCompleted;
+        player.GetComponent<ActionManager>().hasRaisedBigBlind = true;
+        PlayerInfo.instance.IsMyTurn = true;
+        Game.Do("click Check_Button");
+
+        Assert.False(beforeBlind);
+        Assert.True(player.isTurnCompleted);
+    }
+
     [Theory]
     [InlineData(2, Utils.Phase.PREFLOP, new[] { 1, 2, 1 })]
     [InlineData(2, Utils.Phase.FLOP, new[] { 2, 1, 2 })]

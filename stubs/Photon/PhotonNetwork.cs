@@ -50,7 +50,7 @@ public static class PhotonNetwork
 
     public static bool isMasterClient
     {
-        get { return inRoom && masterId == localPlayer.ID; }
+        get { return masterId == localPlayer.ID; }
     }
 
     public static PhotonPlayer player
@@ -196,7 +196,7 @@ public static class PhotonNetwork
             Debug.LogWarning("LeaveRoom() failed: the client is not in a room.");
             return false;
         }
-        ClearRoom();
+        inRoom = false;
         pending = Pending.Leave;
         link.Send(new object[] { Op.LeaveRoom });
         return true;
@@ -654,6 +654,7 @@ public static class PhotonNetwork
                 Callback(request == Op.CreateRoom ? "OnPhotonCreateRoomFailed" : request == Op.JoinRoom ? "OnPhotonJoinRoomFailed" : "OnPhotonRandomJoinFailed", codeAndMessage);
                 break;
             case Op.Left:
+                ClearRoom();
                 pending = Pending.None;
                 Callback("OnLeftRoom");
                 Callback("OnConnectedToMaster");
@@ -780,7 +781,7 @@ public static class PhotonNetwork
             {
                 try
                 {
-                    Raise(Receivers.Others, false, view.ownerId, new object[] { KindSerialize, view.viewID, stream.Values.ToArray() });
+                    link.Send(new object[] { Op.State, view.viewID, view.ownerId, new object[] { KindSerialize, view.viewID, stream.Values.ToArray() } });
                 }
                 catch (ArgumentException e)
                 {

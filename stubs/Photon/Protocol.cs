@@ -19,6 +19,7 @@ namespace PhotonWire
         public const byte LeaveRoom = 5;
         public const byte Raise = 6;            // receivers (Receivers), buffered, owner actor of the subject, data
         public const byte DestroyPlayer = 7;    // actor whose objects are destroyed
+        public const byte State = 8;            // view id, owner actor, data: an observed view's latest state
 
         // Server to client.
         public const byte Welcome = 101;

@@ -155,6 +155,9 @@ internal sealed class RoomServer
             case Op.DestroyPlayer:
                 DestroyPlayer(peer, (int)message[1]);
                 break;
+            case Op.State:
+                State(peer, (int)message[1], (int)message[2], (object[])message[3]);
+                break;
             default:
                 throw new InvalidDataException("unknown message " + code);
         }
@@ -281,7 +284,8 @@ internal sealed class RoomServer
         return value is byte || value is int || value is long;
     }
 
-    // The join answer first, then the buffered events in order, then the others hear of it.
+    // The join answer first, then the buffered events in order and the observed views' latest
+    // states, then the others hear of it.
     void AddActor(Room room, Peer peer, bool created)
     {
         peer.Room = room;
@@ -296,6 +300,10 @@ internal sealed class RoomServer
         foreach (BufferedEvent buffered in room.Buffer)
         {
             peer.Send(buffered.Frame);
+        }
+        foreach (BufferedEvent state in room.States.Values)
+        {
+            peer.Send(state.Frame);
         }
         byte[] joined = Protocol.Frame(new object[] { Op.PlayerJoined, peer.Actor });
         foreach (Peer other in room.Actors)
@@ -330,6 +338,7 @@ internal sealed class RoomServer
             }
         }
         room.Buffer.RemoveAll(e => e.Sender == actor || e.Owner == actor);
+        RemoveStates(room, actor);
         byte[] left = Protocol.Frame(new object[] { Op.PlayerLeft, actor, room.Master });
         foreach (Peer other in room.Actors)
         {
@@ -362,6 +371,36 @@ internal sealed class RoomServer
         }
     }
 
+    // An observed view's state goes to the others, and the latest is kept for whoever joins later.
+    void State(Peer peer, int viewId, int owner, object[] data)
+    {
+        Room room = peer.Room;
+        if (room == null)
+        {
+            return;
+        }
+        byte[] frame = Protocol.Frame(new object[] { Op.Event, peer.Actor, data });
+        room.States[viewId] = new BufferedEvent { Sender = peer.Actor, Owner = owner, Frame = frame };
+        foreach (Peer other in room.Actors)
+        {
+            if (other != peer)
+            {
+                other.Send(frame);
+            }
+        }
+    }
+
+    static void RemoveStates(Room room, int actor)
+    {
+        foreach (int viewId in new List<int>(room.States.Keys))
+        {
+            if (room.States[viewId].Owner == actor)
+            {
+                room.States.Remove(viewId);
+            }
+        }
+    }
+
     void DestroyPlayer(Peer peer, int actor)
     {
         Room room = peer.Room;
@@ -370,6 +409,7 @@ internal sealed class RoomServer
             return;
         }
         int removed = room.Buffer.RemoveAll(e => e.Owner == actor);
+        RemoveStates(room, actor);
         byte[] frame = Protocol.Frame(new object[] { Op.PlayerDestroyed, actor });
         foreach (Peer other in room.Actors)
         {
@@ -394,6 +434,7 @@ internal sealed class Room
     public int Master;
     public readonly List<Peer> Actors = new List<Peer>();
     public readonly List<BufferedEvent> Buffer = new List<BufferedEvent>();
+    public readonly Dictionary<int, BufferedEvent> States = new Dictionary<int, BufferedEvent>();
 
     public bool Full
     {

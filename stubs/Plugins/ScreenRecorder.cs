@@ -10,13 +10,21 @@ public static class ScreenRecorder
     // Stand-in only: the folder of the recordings.
     public static string folder = "Replays";
 
+    static bool recording;
+
     public static void StartRecording()
     {
+        recording = true;
     }
 
-    // Ends the recording and returns the path of its video file.
+    // Ends the recording and returns the path of its video file; null when none was started.
     public static string StopRecording()
     {
+        if (!recording)
+        {
+            return null;
+        }
+        recording = false;
         Directory.CreateDirectory(folder);
         string path = Path.Combine(folder, "Replay" + DateTime.Now.ToString("yyyyMMddHHmmssfff", CultureInfo.InvariantCulture) + ".mp4");
         File.WriteAllBytes(path, new byte[0]);
