@@ -8,22 +8,12 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
+using System.Text.Json;
 using System.Threading;
 using System.Web;
 
 public static class GameServer
 {
-    // JSON text that is written out as it is.
-    private class Raw
-    {
-        public string Text;
-
-        public Raw(string text)
-        {
-            Text = text;
-        }
-    }
-
     private class User
     {
         public int Id;
@@ -66,7 +56,7 @@ public static class GameServer
         "get_achievement_by_user", "update_achievement"
     };
 
-    private static readonly Raw Empty = new Raw("[]");
+    private static readonly object[] Empty = new object[0];
     private static readonly object Gate = new object();
     private static readonly List<User> Users = new List<User>();
     private static readonly List<Tournament> Tournaments = new List<Tournament>();
@@ -173,8 +163,7 @@ public static class GameServer
                 user.Chips += ToLong(Get(f, "chips"));
                 return Reply(1, "Chips added", UserRow(user));
             case "get_lb_by_user":
-                return Reply(1, "Success", Arr(user.Rows.Select(r =>
-                    Obj("game_time", r.GameTime, "total_game", r.TotalGame, "game_win", r.GameWin))));
+                return Reply(1, "Success", user.Rows.Select(r => new { game_time = r.GameTime, total_game = r.TotalGame, game_win = r.GameWin }));
             case "add_leader_board":
                 LeaderboardRow row = user.Rows.Find(r => r.GameTime == gameTime);
                 if (row == null)
@@ -187,23 +176,21 @@ public static class GameServer
                 user.Xp = ToLong(Get(f, "xp"));
                 return Reply(1, "Leaderboard updated", Empty);
             case "get_all_leader_board":
-                return Reply(1, "Success", Arr(Users
+                return Reply(1, "Success", Users
                     .Select(u => new { User = u, Row = u.Rows.Find(r => r.GameTime == gameTime) })
                     .Where(x => x.Row != null)
                     .OrderByDescending(x => x.Row.GameWin)
                     .ThenBy(x => x.Row.TotalGame - x.Row.GameWin)
                     .ThenBy(x => x.User.Id)
-                    .Select(x => Obj("username", x.User.Username, "game_win", x.Row.GameWin, "total_game", x.Row.TotalGame,
-                        "xp", x.User.Xp, "profileimage", x.User.ProfileImage))));
+                    .Select(x => new { username = x.User.Username, game_win = x.Row.GameWin, total_game = x.Row.TotalGame, xp = x.User.Xp, profileimage = x.User.ProfileImage }));
             case "get_achievement_by_user":
                 if (user.Achievement == null) return Reply(1, "No achievement yet", Empty);
-                object[] pairs = new object[40];
+                Dictionary<string, long> achievement = new Dictionary<string, long>();
                 for (int i = 0; i < 20; i++)
                 {
-                    pairs[2 * i] = AchievementFields[i, 0];
-                    pairs[2 * i + 1] = user.Achievement[i];
+                    achievement[AchievementFields[i, 0]] = user.Achievement[i];
                 }
-                return Reply(1, "Success", Arr(new[] { Obj(pairs) }));
+                return Reply(1, "Success", new[] { achievement });
             case "update_achievement":
                 user.Achievement = new long[20];
                 for (int i = 0; i < 20; i++) user.Achievement[i] = ToLong(Get(f, AchievementFields[i, 1]));
@@ -222,7 +209,7 @@ public static class GameServer
                 if (!Tournaments.Remove(tournament)) return Reply(0, "Tournament not found", Empty);
                 return Reply(1, "Tournament deleted", Empty);
             case "get_all_tournament":
-                return Reply(1, "Success", Arr(Tournaments.Select(TournamentRow)));
+                return Reply(1, "Success", Tournaments.Select(TournamentRow));
             case "get_tournament_by_name":
                 if (tournament == null) return Reply(0, "Tournament not found", Empty);
                 return Reply(1, "Success", TournamentRow(tournament));
@@ -248,16 +235,19 @@ public static class GameServer
         t.StartTime = now.ToString("HH:mm:ss", CultureInfo.InvariantCulture);
     }
 
-    private static Raw UserRow(User u)
+    private static object UserRow(User u)
     {
-        return Obj("id", u.Id, "username", u.Username, "email", u.Email, "chips", u.Chips, "profileimage", u.ProfileImage);
+        return new { id = u.Id, username = u.Username, email = u.Email, chips = u.Chips, profileimage = u.ProfileImage };
     }
 
-    private static Raw TournamentRow(Tournament t)
+    private static object TournamentRow(Tournament t)
     {
-        return Obj("tournament_name", t.Name, "tournament_desc", t.Desc, "start_date", t.StartDate,
-            "start_time", t.StartTime, "prep_time", t.PrepTime, "tournament_time", t.Time,
-            "tournament_cost", t.Cost, "tournament_password", t.Password, "charity_amnt", t.Charity);
+        return new
+        {
+            tournament_name = t.Name, tournament_desc = t.Desc, start_date = t.StartDate, start_time = t.StartTime,
+            prep_time = t.PrepTime, tournament_time = t.Time, tournament_cost = t.Cost, tournament_password = t.Password,
+            charity_amnt = t.Charity
+        };
     }
 
     private static string Get(NameValueCollection f, string name)
@@ -265,16 +255,11 @@ public static class GameServer
         return f[name] ?? "";
     }
 
-    // Lenient number reading: "300", " 300 " and "300.0" give 300; anything else gives 0.
+    // A whole number, or 0 when the field is missing or not one.
     private static long ToLong(string text)
     {
         long value;
-        double real;
-        text = (text ?? "").Trim();
-        if (long.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out value)) return value;
-        if (double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out real) && Math.Abs(real) < 9e18)
-            return (long)real;
-        return 0;
+        return long.TryParse((text ?? "").Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : 0;
     }
 
     // "0:20:0" (hours:minutes:seconds) becomes "00:20:00"; "0:60:0" becomes "01:00:00".
@@ -287,43 +272,9 @@ public static class GameServer
         return string.Format(CultureInfo.InvariantCulture, "{0:00}:{1:00}:{2:00}", seconds / 3600, seconds / 60 % 60, seconds % 60);
     }
 
-    private static string Reply(int status, string message, Raw result)
+    // The game reads the result by name and as the third value, so the keys keep this order.
+    private static string Reply(int status, string message, object result)
     {
-        return Obj("status", status, "message", message, "result", result).Text;
-    }
-
-    private static Raw Obj(params object[] pairs)
-    {
-        StringBuilder sb = new StringBuilder("{");
-        for (int i = 0; i < pairs.Length; i += 2)
-        {
-            if (i > 0) sb.Append(',');
-            sb.Append(Quote((string)pairs[i])).Append(':').Append(Value(pairs[i + 1]));
-        }
-        return new Raw(sb.Append('}').ToString());
-    }
-
-    private static Raw Arr(IEnumerable<Raw> items)
-    {
-        return new Raw("[" + string.Join(",", items.Select(item => item.Text)) + "]");
-    }
-
-    private static string Value(object value)
-    {
-        if (value is Raw) return ((Raw)value).Text;
-        if (value is string) return Quote((string)value);
-        return Convert.ToString(value, CultureInfo.InvariantCulture);
-    }
-
-    private static string Quote(string text)
-    {
-        StringBuilder sb = new StringBuilder("\"");
-        foreach (char c in text ?? "")
-        {
-            if (c == '"' || c == '\\') sb.Append('\\').Append(c);
-            else if (c < ' ' || c == '\u2028' || c == '\u2029') sb.Append("\\u").Append(((int)c).ToString("x4"));
-            else sb.Append(c);
-        }
-        return sb.Append('"').ToString();
+        return JsonSerializer.Serialize(new { status, message, result });
     }
 }
