@@ -535,6 +535,7 @@ public class TournamentManager : MonoBehaviour {
             searchingText.gameObject.SetActive(true);
             searchingText.text = "No tournaments found.";
         }
+        allContent.Remove(tName);
     }
 
     public IEnumerator DeleteTournament(string tName)

@@ -1,7 +1,8 @@
 // Servers: the game server and the room server on free loopback ports (settings web, photon;
 // Post(endpoint, "key=value"...) answers the server's JSON); killed on Dispose.
 // Player: the start run as its own process; Do(command) gives its line, Show() the shown lines,
-// WaitFor(line) shows until that line is there; SignUp/LogIn fill the login screen. Killed on Dispose.
+// WaitFor(line) shows until that line is there; SignUp/LogIn fill the login screen; its recordings
+// go to its own replays folder. Killed on Dispose.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -106,7 +107,7 @@ public class Servers : IDisposable
 
 public sealed class Player : IDisposable
 {
-    public readonly string prefs, log;
+    public readonly string prefs, log, replays;
     public readonly List<string> printed = new List<string>();
     readonly BlockingCollection<string> lines = new BlockingCollection<string>();
     readonly Process process;
@@ -118,7 +119,8 @@ public sealed class Player : IDisposable
         string folder = Directory.CreateTempSubdirectory("player").FullName;
         this.prefs = prefs ?? Path.Combine(folder, "prefs.txt");
         log = Path.Combine(folder, "game.log");
-        string args = "server=" + servers.web + " photon=" + servers.photon + " prefs=\"" + this.prefs + "\" log=\"" + log + "\" speed=" + speed.ToString(System.Globalization.CultureInfo.InvariantCulture)
+        replays = Path.Combine(folder, "replays");
+        string args = "server=" + servers.web + " photon=" + servers.photon + " prefs=\"" + this.prefs + "\" log=\"" + log + "\" replays=\"" + replays + "\" speed=" + speed.ToString(System.Globalization.CultureInfo.InvariantCulture)
             + (image != null ? " image=\"" + image + "\"" : "");
         process = Servers.Spawn(Path.Combine(AppContext.BaseDirectory, "Host.dll"), args);
         process.OutputDataReceived += (s, e) => { if (e.Data != null) lines.Add(e.Data); else lines.CompleteAdding(); };
@@ -155,19 +157,20 @@ public sealed class Player : IDisposable
         return shown;
     }
 
-    // Shows until a shown line is the given one (or the condition holds); fails after 10 seconds.
+    // Shows until a shown line is the given one (or the condition holds); fails after 10 seconds
+    // (or the seconds given).
     public List<string> WaitFor(string line)
     {
         return Until(shown => shown.Contains(line), line);
     }
 
-    public List<string> Until(Func<List<string>, bool> condition, string what = "condition")
+    public List<string> Until(Func<List<string>, bool> condition, string what = "condition", double seconds = 10)
     {
         Stopwatch clock = Stopwatch.StartNew();
         List<string> shown;
         while (!condition(shown = Show()))
         {
-            Assert.True(clock.Elapsed.TotalSeconds < 10, "timed out waiting for " + what + " in:\n" + string.Join("\n", shown));
+            Assert.True(clock.Elapsed.TotalSeconds < seconds, "timed out waiting for " + what + " in:\n" + string.Join("\n", shown));
             System.Threading.Thread.Sleep(50);
         }
         return shown;
