@@ -82,11 +82,6 @@ public class PhotonStream
         get { return writing; }
     }
 
-    public bool isReading
-    {
-        get { return !writing; }
-    }
-
     internal List<object> Values
     {
         get { return values; }

@@ -265,7 +265,7 @@ namespace UnityEngine
                 {
                     r.waitFor = ((Coroutine)yielded).routine;
                 }
-                else if (yielded is IEnumerator && r.waitUntil == null)
+                else if (yielded is IEnumerator)
                 {
                     r.stack.Push((IEnumerator)yielded);
                     continue;
