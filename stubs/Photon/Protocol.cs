@@ -43,8 +43,8 @@ namespace PhotonWire
     {
         public const int MaxFrame = 64 * 1024 * 1024;
 
-        const byte TagNull = 0, TagBool = 1, TagByte = 2, TagInt = 3, TagLong = 4, TagFloat = 5, TagDouble = 6,
-            TagString = 7, TagHashtable = 8, TagObjects = 9, TagInts = 10, TagStrings = 11, TagFloats = 12;
+        const byte TagNull = 0, TagBool = 1, TagByte = 2, TagInt = 3, TagFloat = 5,
+            TagString = 7, TagHashtable = 8, TagObjects = 9, TagInts = 10, TagFloats = 12;
 
         // A frame: [int32 length, little-endian][payload], the payload being the encoded message.
         // Throws ArgumentException when a value has a type that cannot be sent.
@@ -87,20 +87,10 @@ namespace PhotonWire
                 writer.Write(TagInt);
                 writer.Write((int)value);
             }
-            else if (type == typeof(long))
-            {
-                writer.Write(TagLong);
-                writer.Write((long)value);
-            }
             else if (type == typeof(float))
             {
                 writer.Write(TagFloat);
                 writer.Write((float)value);
-            }
-            else if (type == typeof(double))
-            {
-                writer.Write(TagDouble);
-                writer.Write((double)value);
             }
             else if (type == typeof(string))
             {
@@ -136,20 +126,6 @@ namespace PhotonWire
                 foreach (int item in items)
                 {
                     writer.Write(item);
-                }
-            }
-            else if (type == typeof(string[]))
-            {
-                string[] items = (string[])value;
-                writer.Write(TagStrings);
-                writer.Write(items.Length);
-                foreach (string item in items)
-                {
-                    writer.Write(item != null);
-                    if (item != null)
-                    {
-                        writer.Write(item);
-                    }
                 }
             }
             else if (type == typeof(float[]))
@@ -200,12 +176,8 @@ namespace PhotonWire
                     return reader.ReadByte();
                 case TagInt:
                     return reader.ReadInt32();
-                case TagLong:
-                    return reader.ReadInt64();
                 case TagFloat:
                     return reader.ReadSingle();
-                case TagDouble:
-                    return reader.ReadDouble();
                 case TagString:
                     return reader.ReadString();
                 case TagHashtable:
@@ -234,15 +206,6 @@ namespace PhotonWire
                     for (int i = 0; i < items.Length; i++)
                     {
                         items[i] = reader.ReadInt32();
-                    }
-                    return items;
-                }
-                case TagStrings:
-                {
-                    string[] items = new string[ReadCount(reader)];
-                    for (int i = 0; i < items.Length; i++)
-                    {
-                        items[i] = reader.ReadBoolean() ? reader.ReadString() : null;
                     }
                     return items;
                 }
