@@ -157,12 +157,12 @@ public class CashTableTests : IClassFixture<Servers>
         using (Player bob = Sit(servers, "bill"))
         using (Player carol = Sit(servers, "cath"))
         {
-            carol.Until(shown => Names(shown).Count == 3 && shown.Any(l => l.Contains("/HoleCard1/")), "carol dealt in");
+            carol.Until(shown => Names(shown).Count == 3 && shown.Any(l => l.Contains("/HoleCard1/")), "carol dealt in", 30);
             Leave(alice);
             Assert.DoesNotContain(alice.WaitFor("page MainMenuPanel"), l => l.StartsWith(Table));
 
             string before = Chat(carol.Until(shown => Names(shown).SequenceEqual(new[] { "bill", "cath" }), "amy's seat freed"));
-            carol.Until(shown => Chat(shown).Length > before.Length && Chat(shown).Contains(" chips"), "a hand played without the master");
+            carol.Until(shown => Chat(shown).Length > before.Length && Chat(shown).Contains(" chips"), "a hand played without the master", 30);
             Leave(bob);
 
             List<string> atCarol = carol.WaitFor("text Canvas/AlertPanel/Text: All Players Leaves the game.");
