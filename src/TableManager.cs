@@ -387,6 +387,10 @@ public class TableManager : MonoBehaviour {
         {
             GameStateManager.instance.gameObject.GetComponent<PhotonView>().RPC("NotifyStatusToServer", PhotonTargets.MasterClient, new object[] { "reset_table_event" });
         }
+        if (GameStateManager.instance.isTournament && TournamentManager._instance.tournamentTimerController.tournamentTime <= 2.0)
+        {
+            ShowWinners(PlayerManager.Instance.GetWinnerAndLooserList());
+        }
         ResetCoroutine();
     }
 

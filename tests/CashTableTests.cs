@@ -70,7 +70,8 @@ public class CashTableTests : IClassFixture<Servers>
             {
                 roomServer.StandardOutput.ReadLine();
                 float up = Time.time;
-                Game.Until(() => PhotonNetwork.connected, 10f, 0.1f);
+                // Near real time: a room server just started may take a second to answer.
+                Game.Until(() => PhotonNetwork.connected, 20f, 0.1f, 25);
 
                 Assert.True(attempted - up <= 10.5f, "up at " + up + ":\n" + seen);
                 Assert.Equal(2, failed);

@@ -46,15 +46,15 @@ static class Game
         }
     }
 
-    // Steps frames until the condition holds; fails after the given real seconds.
-    public static void Until(Func<bool> condition, float seconds = 10f, float deltaTime = 0.05f)
+    // Steps frames, pause real milliseconds apart, until the condition holds; fails after the given real seconds.
+    public static void Until(Func<bool> condition, float seconds = 10f, float deltaTime = 0.05f, int pause = 1)
     {
         Stopwatch clock = Stopwatch.StartNew();
         while (!condition())
         {
             Assert.True(clock.Elapsed.TotalSeconds < seconds, "timed out waiting");
             Engine.Step(deltaTime);
-            System.Threading.Thread.Sleep(1);
+            System.Threading.Thread.Sleep(pause);
         }
     }
 

@@ -59,7 +59,8 @@ public class HandTests : IClassFixture<Servers>
         return shown.Single(l => l.StartsWith(Table + "Chat/ChatWindow/Messages: "));
     }
 
-    // Waits for the player's turn with the button shown and enabled, and presses it.
+    // Waits for the player's turn with the button shown and enabled, and presses it. A player who
+    // ends a betting round may open the next one: a new card shows that the turn ended.
     static List<string> Play(Player player, string name, string click)
     {
         List<string> shown = player.Until(s => Turn(s, name) && s.Any(l => l.StartsWith(Table + "ActionButtons/" + click + "/Command: "))
@@ -67,7 +68,7 @@ public class HandTests : IClassFixture<Servers>
         Assert.StartsWith("clicked", player.Do("click " + click));
         if (click != "Raise_Button")
         {
-            player.Until(s => !Turn(s, name), name + "'s turn to end");
+            player.Until(s => !Turn(s, name) || Board(s).Count != Board(shown).Count, name + "'s turn to end");
         }
         return shown;
     }
