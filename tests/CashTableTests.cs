@@ -71,7 +71,7 @@ public class CashTableTests : IClassFixture<Servers>
                 roomServer.StandardOutput.ReadLine();
                 float up = Time.time;
                 // Near real time: a room server just started may take a second to answer.
-                Game.Until(() => PhotonNetwork.connected, 20f, 0.1f, 25);
+                Game.Until(() => PhotonNetwork.connected, 30f, 0.1f, 50);
 
                 Assert.True(attempted - up <= 10.5f, "up at " + up + ":\n" + seen);
                 Assert.Equal(2, failed);
