@@ -59,7 +59,16 @@ namespace Host
             {
                 return "cannot use " + PathOf(found[0]) + ": " + why;
             }
-            use(control);
+            try
+            {
+                use(control);
+            }
+            catch (Exception e)
+            {
+                // As the engine does with an exception thrown in a UI event handler: logged, and the game goes on.
+                Debug.LogException(e);
+                return "failed: " + PathOf(found[0]) + ": " + e.Message;
+            }
             return done + PathOf(found[0]);
         }
 

@@ -383,8 +383,9 @@ public class ConnectAndJoinRandom : Photon.MonoBehaviour
             }
         }
 
-        // In a cash game, when only this client is left, the current hand is ended.
-        if (PhotonNetwork.playerList.Length == 1 && !GameStateManager.instance.isTournament)
+        // In a cash game, when only this client is left, the current hand is ended, unless it is
+        // already over.
+        if (PhotonNetwork.playerList.Length == 1 && !GameStateManager.instance.isTournament && GameStateManager.instance.eCurrentState != Utils.GameStateMachine.GAME_OVER)
         {
 
             PhaseManager.Instance.PerformPhaseChangedSteps();

@@ -548,6 +548,10 @@ public class GameStateManager : MonoBehaviour ,IPunObservable {
     [PunRPC]
     public void SendShowDownCommandToAll()
     {
+        if (eCurrentState == Utils.GameStateMachine.GAME_OVER)
+        {
+            return;
+        }
         if (PlayerManager.Instance.GetPlayerWithNoFold().Count == 1)
         {
             CardManager.Instance.ShowDown(false);

@@ -19,14 +19,22 @@ public class PlayerActionManager : ActionManager
     private int[] sliderValues = new int[26];
 
     /// <summary>
-    /// Every seat runs Start, but only the local player's instance wires the shared buttons, so
-    /// each click has a single handler. The -1 ID marks a click as manual.
+    /// Every seat runs Start, but only the local player's instance wires the shared buttons, in
+    /// place of an earlier table's seat, so each click has a single handler. The -1 ID marks a
+    /// click as manual.
     /// </summary>
     private void Start()
     {
         Debug.Log(PlayerInfo.instance.thisPlayer);
         if (PlayerManager.Instance.GetPlayerByID(GetComponent<PlayerClass>().SequenceID) == PlayerInfo.instance.thisPlayer.gameObject)
         {
+            GameplayUI.instance.CheckButton.onClick.RemoveAllListeners();
+            GameplayUI.instance.CallButton.onClick.RemoveAllListeners();
+            GameplayUI.instance.FoldButton.onClick.RemoveAllListeners();
+            GameplayUI.instance.RaiseButton.onClick.RemoveAllListeners();
+            GameplayUI.instance.callAnyButton.onClick.RemoveAllListeners();
+            GameplayUI.instance.RaiseAmountSlider.onValueChanged.RemoveAllListeners();
+
             GameplayUI.instance.CheckButton.onClick.AddListener(() =>
             {
                 Check(-1);

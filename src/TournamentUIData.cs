@@ -83,10 +83,7 @@ public class TournamentUIData : MonoBehaviour
         TournamentManager._instance.selectedTournament.buyIn = buyIn;
         TournamentManager._instance.selectedTournament.gamePlayTime = gamePlayTime;
         TournamentManager._instance.selectedTournament.charityAmount = charityAmount;
-        if (password != string.Empty)
-        {
-            TournamentManager._instance.selectedTournament.tPassword = password;
-        }
+        TournamentManager._instance.selectedTournament.tPassword = tPassword;
         TournamentManager._instance.selectedTournament.tName = tName;
     }
 

@@ -22,11 +22,17 @@ public class CashTableTests : IClassFixture<Servers>
     {
         Player player = new Player(servers, speed: speed);
         player.SignUp(name, name + "@poker.test", "pw");
+        TakeSeat(player, step);
+        return player;
+    }
+
+    // From the main menu to a seat at a cash table.
+    internal static void TakeSeat(Player player, int step = 2)
+    {
         player.Do("click PlayButtonTransform");
         player.Do("slide BuyinSlider " + step);
         player.Do("click BuyinPanel/PlayButton");
         player.WaitFor("page GamePlayUIPanel");
-        return player;
     }
 
     // Back is hidden while the cards are dealt.

@@ -61,12 +61,12 @@ public class HandTests : IClassFixture<Servers>
 
     // Waits for the player's turn with the button shown and enabled, and presses it. A player who
     // ends a betting round may open the next one: a new card shows that the turn ended.
-    static List<string> Play(Player player, string name, string click)
+    static List<string> Play(Player player, string name, string click, bool toTheEnd = true)
     {
         List<string> shown = player.Until(s => Turn(s, name) && s.Any(l => l.StartsWith(Table + "ActionButtons/" + click + "/Command: "))
             && !s.Contains("button Canvas/UIManager/GamePlayUIPanel/ActionButtons/" + click + ": disabled"), name + "'s turn to " + click);
         Assert.StartsWith("clicked", player.Do("click " + click));
-        if (click != "Raise_Button")
+        if (click != "Raise_Button" && toTheEnd)
         {
             player.Until(s => !Turn(s, name) || Board(s).Count != Board(shown).Count, name + "'s turn to end");
         }
@@ -120,6 +120,54 @@ public class HandTests : IClassFixture<Servers>
             ada.Until(s => Cards(s, "ada").Count == 2 && Turn(s, "bo") && !Cards(s, "ada").SequenceEqual(Cards(atAda, "ada")), "the next hand, bo to act first");
             CashTableTests.Leave(ada);
             ada.Until(s => s.Contains("text Canvas/UIManager/MainMenuPanel/UserChips: " + Account("ada")), "the account on the server");
+        }
+    }
+
+    [Fact]
+    public void AtASecondTableOfTheSameRunTheButtonsActForTheNewSeat()
+    {
+        using (Player ada = CashTableTests.Sit(servers, "xia", 2, 5f))
+        using (Player bo = CashTableTests.Sit(servers, "yul", 2, 5f))
+        {
+            bo.Until(s => Turn(s, "xia"), "the first hand");
+            CashTableTests.Leave(bo);
+            bo.WaitFor("page MainMenuPanel");
+            ada.Until(s => s.Contains("text Canvas/AlertPanel/Text: All Players Leaves the game.") && s.Contains("page MainMenuPanel"), "xia sent back");
+            ada.Do("click AlertPanel/OkButton");
+            CashTableTests.TakeSeat(ada);
+            CashTableTests.TakeSeat(bo);
+
+            bool first = Turn(ada.Until(s => Turn(s, "xia") || Turn(s, "yul"), "the first turn at the new table"), "xia");
+            Play(first ? ada : bo, first ? "xia" : "yul", "Call_Button");
+        }
+    }
+
+    // The player left alone is paid the pot once when the other leaves as soon as the left one has
+    // closed the first betting round (a turn completion pending), or once the other has folded and
+    // the hand is over (the table not yet reset).
+    [Theory]
+    [InlineData("kai", "lia", false)]
+    [InlineData("mo", "ned", true)]
+    public void APlayerLeftAloneIsPaidThePotOnceWhateverTheMomentTheOtherLeaves(string first, string second, bool afterTheHand)
+    {
+        using (Player ada = CashTableTests.Sit(servers, first, 2, 2f))
+        using (Player bo = CashTableTests.Sit(servers, second, 2, 2f))
+        {
+            Play(ada, first, afterTheHand ? "Fold_Button" : "Call_Button");
+            if (afterTheHand)
+            {
+                ada.Until(s => Chat(s).Contains(second + " takes down the pot"), "the hand's end");
+            }
+            else
+            {
+                Play(bo, second, "Check_Button", false);
+            }
+            Assert.StartsWith("clicked", ada.Do("click GamePlayUIPanel/BackButton"));
+            bo.WaitFor("text Canvas/AlertPanel/Text: All Players Leaves the game.");
+
+            // The other's blind, or call, is won; a first cash win earns 500.
+            bo.Until(s => s.Contains("text Canvas/UIManager/MainMenuPanel/UserChips: " + Account(second)), "the account on the server");
+            Assert.Equal(Servers.chips + (afterTheHand ? 5 : 10) + 500, Account(second));
         }
     }
 

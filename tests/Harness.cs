@@ -112,7 +112,7 @@ public sealed class Player : IDisposable
     readonly BlockingCollection<string> lines = new BlockingCollection<string>();
     readonly Process process;
 
-    static readonly string[] Replies = { "clicked ", "typed into ", "set ", "picked in ", "cannot use ", "no object ", "more than one object", "Commands:" };
+    static readonly string[] Replies = { "clicked ", "typed into ", "set ", "picked in ", "cannot use ", "failed: ", "no object ", "more than one object", "Commands:" };
 
     public Player(Servers servers, string prefs = null, string image = null, float speed = 10f)
     {

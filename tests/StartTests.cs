@@ -138,6 +138,17 @@ public class StartTests : IClassFixture<Servers>
     }
 
     [Fact]
+    public void AnExceptionFromACommandsHandlerIsLoggedAndTheStartGoesOn()
+    {
+        Load();
+        Game.Do("click PlayButtonTransform");
+
+        Assert.StartsWith("failed: Canvas/", Game.Do("slide BuyinSlider two"));
+        Assert.Contains("Exception: System.FormatException", File.ReadAllText(Path.Combine(Game.folder, "game.log")));
+        Assert.StartsWith("set", Game.Do("slide BuyinSlider 2"));
+    }
+
+    [Fact]
     public void ShopShowsEachItemsChipsAndPrice()
     {
         Load();

@@ -314,7 +314,7 @@ public class TournamentTests : IClassFixture<Servers>
     }
 
     [Fact]
-    public void AJoinerConfirmsThePayoutGivesThePasswordAndIsSeatedAndAnnouncedAtTheHost()
+    public void AJoinerConfirmsThePayoutGivesThePasswordAndIsSeatedAndAnnouncedAtTheHostAndSharesIt()
     {
         Clear();
         using (Player host = Enter("ann", 10f))
@@ -326,7 +326,9 @@ public class TournamentTests : IClassFixture<Servers>
             Func<List<string>, bool> seated = s => CashTableTests.Names(s).SequenceEqual(new[] { "ann", "ben" }) && s.Any(l => l.StartsWith(Countdown));
             host.Until(s => seated(s) && s.Contains("text Canvas/Message: ben join to your tournament."), "ben seated and announced");
             joiner.Until(seated, "ben seated");
+            joiner.Do("click TimerMenu/ShareButton");
             Assert.Contains(Panel + "JoiningMenu/Message: Payout :- 2700 Coins.\\nCharity :- 300 Coins.\\nDo you want to continue?", confirmation);
+            Assert.Contains("Share: Summer - abc", joiner.printed);
         }
     }
 
