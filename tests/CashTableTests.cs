@@ -35,11 +35,15 @@ public class CashTableTests : IClassFixture<Servers>
         player.WaitFor("page GamePlayUIPanel");
     }
 
-    // Back is hidden while the cards are dealt.
+    // Back is hidden while the cards are dealt: pressed again once it shows.
     internal static void Leave(Player player)
     {
-        player.WaitFor(Table + "BackButton/Command: Back");
-        Assert.StartsWith("clicked", player.Do("click GamePlayUIPanel/BackButton"));
+        string reply;
+        while (!(reply = player.Do("click GamePlayUIPanel/BackButton")).StartsWith("clicked"))
+        {
+            Assert.StartsWith("cannot use", reply);
+            player.WaitFor(Table + "BackButton/Command: Back");
+        }
     }
 
     internal static List<string> Names(List<string> shown)

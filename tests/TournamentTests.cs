@@ -332,21 +332,23 @@ public class TournamentTests : IClassFixture<Servers>
         }
     }
 
+    // The blinds are raised in a frame inside the exact second: at 10 times real time a frame of a
+    // loaded start stays well under a game second.
     [Fact]
     public void AfterThePrepTheCostIsTakenTheClockRunsAndTheBlindsDoubleEveryIncrement()
     {
         Clear();
-        using (Player host = Enter("cid", 20f))
-        using (Player joiner = Enter("dot", 20f))
+        using (Player host = Enter("cid", 10f))
+        using (Player joiner = Enter("dot", 10f))
         {
             Create(host, "Autumn", "1", 1);
             Join(joiner);
             Func<List<string>, bool> started = s => s.Contains("page GamePlayUIPanel") && s.Any(l => l.StartsWith("text Canvas/UIManager/GamePlayUIPanel/TournamentTime: Tournament Ends In 19min"));
-            host.Until(started, "the start", 15);
-            joiner.Until(started, "the start", 15);
-            string first = Message(joiner.Until(s => Message(s).Contains("Blinds"), "the blinds raised", 25));
+            host.Until(started, "the start", 20);
+            joiner.Until(started, "the start", 20);
+            string first = Message(joiner.Until(s => Message(s).Contains("Blinds"), "the blinds raised", 45));
             int[] chips = { Account("cid").GetProperty("chips").GetInt32(), Account("dot").GetProperty("chips").GetInt32() };
-            string second = Message(joiner.Until(s => Message(s) != first, "the blinds raised again", 25));
+            string second = Message(joiner.Until(s => Message(s) != first, "the blinds raised again", 45));
             string atHost = Message(host.Show());
             CashTableTests.Leave(joiner);
             List<string> menu = joiner.WaitFor("page MainMenuPanel");
@@ -437,8 +439,8 @@ public class TournamentTests : IClassFixture<Servers>
     public void WhenTheTimeIsUpThePrizeIsPaidAndCountedAndEachPlayerKeepsAReplay()
     {
         Clear();
-        using (Player host = Enter("eva", 60f))
-        using (Player joiner = Enter("finn", 60f))
+        using (Player host = Enter("eva", 20f))
+        using (Player joiner = Enter("finn", 20f))
         {
             joiner.Do("click ReplaysButton");
             Assert.Contains("text Canvas/UIManager/ReplaysPanel/SearchingText: No replay found.", joiner.Show());
@@ -446,7 +448,7 @@ public class TournamentTests : IClassFixture<Servers>
             Create(host, "Derby", "5");
             Join(joiner);
             Func<List<string>, bool> ended = s => s.Any(l => l.StartsWith(Result + "CloseButton"));
-            List<string> result = host.Until(ended, "the result", 45).Where(l => l.StartsWith(Result) && !l.Contains("CloseButton")).ToList();
+            List<string> result = host.Until(ended, "the result", 110).Where(l => l.StartsWith(Result) && !l.Contains("CloseButton")).ToList();
 
             Assert.Equal(result, joiner.Until(ended, "the result").Where(l => l.StartsWith(Result) && !l.Contains("CloseButton")));
             // Heads-up the one who won more chips in the hands takes all; equal winnings split it.
