@@ -435,6 +435,8 @@ public class TournamentTests : IClassFixture<Servers>
         Assert.Contains("page MainMenuPanel", Shown());
     }
 
+    // Each player's game ends by its own clock; the two clocks differ by a frame or two, which at 20
+    // times real time is a fraction of a game second.
     [Fact]
     public void WhenTheTimeIsUpThePrizeIsPaidAndCountedAndEachPlayerKeepsAReplay()
     {
