@@ -11,6 +11,9 @@ public class AchivementManager : MonoBehaviour {
 
     public static AchivementManager _instance;
 
+    // Set once the player's saved achievements are fetched; until then nothing is awarded or saved.
+    bool isAchivementLoaded;
+
     public Sprite starGrey, starGold;
 
     public enum AchivementType {
@@ -40,6 +43,7 @@ public class AchivementManager : MonoBehaviour {
 
     void FillAchivementData() {
         for (int i = 0; i < allAchivements.Length; i++) {
+            CalculateAllAchivement(allAchivements[i].achivementType, 0);
             switch (allAchivements[i].star) {
                 case 0:
                     allAchivements[i].progressBar.maxValue = allAchivements[i].targetSliderValue[0];
@@ -82,7 +86,6 @@ public class AchivementManager : MonoBehaviour {
             }
             allAchivements[i].progressBar.value = allAchivements[i].value;
             allAchivements[i].progressText.text = allAchivements[i].value + "/" + allAchivements[i].progressBar.maxValue;
-            CalculateAllAchivement(allAchivements[i].achivementType, 0);
         }
         UpdateAchivement();
     }
@@ -94,6 +97,8 @@ public class AchivementManager : MonoBehaviour {
     }
 
     public void CalculateAllAchivement(AchivementType achivementType, int value) {
+        if (!isAchivementLoaded)
+            return;
         CalculateAllAchivement(ref allAchivements[(int)achivementType].star, ref allAchivements[(int)achivementType].value, allAchivements[(int)achivementType].targetSliderValue, allAchivements[(int)achivementType].rewards, value);
     }
 
@@ -131,7 +136,8 @@ public class AchivementManager : MonoBehaviour {
     }
 
     public void UpdateAchivement() {
-        StartCoroutine(AddUserAchivement());
+        if (isAchivementLoaded)
+            StartCoroutine(AddUserAchivement());
     }
 
     public IEnumerator GetUserAchivement() {
@@ -139,6 +145,7 @@ public class AchivementManager : MonoBehaviour {
             allAchivements[i].star = 0;
             allAchivements[i].value = 0;
         }
+        isAchivementLoaded = false;
 
         WWWForm form = new WWWForm();
         form.AddField("user_id", LeaderboardManager._instance.uid);
@@ -146,6 +153,7 @@ public class AchivementManager : MonoBehaviour {
         WWW www = new WWW(getUserAchivementAPI, form);
         yield return www;
         if (www.error == null) {
+            isAchivementLoaded = true;
             Debug.Log(www.text);
 
             var N = LitJson.JsonMapper.ToObject(www.text);

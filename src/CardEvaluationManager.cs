@@ -135,7 +135,7 @@ public class CardEvaluationManager : MonoBehaviour
         }
         else
         {
-            CheckForHighestCard(highestHandHolders);
+            CheckForHighestCard(highestHandHolders.FindAll(player => player.playerhand._BestHandDetails.sumOfAvailableHands == sumOfHands));
         }
     }
 
@@ -163,7 +163,7 @@ public class CardEvaluationManager : MonoBehaviour
         }
         else
         {
-            CheckForSumOfOtherCards(highestHandHolders);
+            CheckForSumOfOtherCards(highestHandHolders.FindAll(player => player.playerhand._BestHandDetails.highestCard == highestCard));
         }
     }
 

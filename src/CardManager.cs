@@ -263,7 +263,7 @@ public class CardManager : Photon.MonoBehaviour
         {
             card.transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
             card.FlipCard(false);
-            card.transform.localRotation = new Quaternion(0, 0, 0, 0);
+            card.transform.localRotation = Quaternion.identity;
             card.transform.localScale = new Vector3(0.6f, 0.6f, 1f);
         }
     }

@@ -283,6 +283,7 @@ public class ConnectAndJoinRandom : Photon.MonoBehaviour
     public virtual void OnPhotonCreateRoomFailed()
     {
         Debug.LogError("Error !");
+        UIManager.Instance.loadingPanel.SetActive(false);
     }
 
     /// <summary>Called after disconnection from the Photon server.</summary>
@@ -557,8 +558,8 @@ public class ConnectAndJoinRandom : Photon.MonoBehaviour
         // The loading panel and timeout are shown only if the join request was sent.
         if (status)
         {
-            UIManager.Instance.connectAndJoinRandom.CheckForTimeOut();
             UIManager.Instance.loadingPanel.SetActive(true);
+            UIManager.Instance.connectAndJoinRandom.CheckForTimeOut();
         }
     }
 

@@ -22,7 +22,9 @@ public class FacebookFriendContent : MonoBehaviour
 
 	public void Awake()
 	{
-		content.SetActive(false);
+		// Only a renderer is told when it becomes visible; a row made of UI elements keeps its
+		// content shown.
+		content.SetActive(GetComponent<Renderer>() == null);
 	}
 
 	public void Invite()

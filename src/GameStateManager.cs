@@ -45,7 +45,7 @@ public class GameStateManager : MonoBehaviour ,IPunObservable {
     {
         playerNotificationCounter++;
 
-        if (playerNotificationCounter >= 1)
+        if (playerNotificationCounter >= GetPlayerCounterToCheckWithNotificaion(PlayerManager.Instance.GetAllJoinedPlayers().Count > 2))
         {
             playerNotificationCounter = 0;
 
@@ -70,7 +70,6 @@ public class GameStateManager : MonoBehaviour ,IPunObservable {
         if (PlayerManager.Instance.GetAllJoinedPlayers().Count > 2)
         {
             int counter = GetPlayerCounterToCheckWithNotificaion(true);
-            counter = 1;
             if (playerNotificationCounter >= counter)
             {
                 playerNotificationCounter = 0;
@@ -110,7 +109,6 @@ public class GameStateManager : MonoBehaviour ,IPunObservable {
         if (PlayerManager.Instance.GetAllJoinedPlayers().Count > 2)
         {
             int counter = GetPlayerCounterToCheckWithNotificaion(true);
-            counter = 1;
             if (playerNotificationCounter >= counter)
             {
                 playerNotificationCounter = 0;
@@ -143,7 +141,6 @@ public class GameStateManager : MonoBehaviour ,IPunObservable {
         if (PlayerManager.Instance.GetAllJoinedPlayers().Count > 2)
         {
             int counter = GetPlayerCounterToCheckWithNotificaion(true);
-            counter = 0;
             if (playerNotificationCounter >= counter)
             {
                 playerNotificationCounter = 0;

@@ -134,23 +134,25 @@ public class HandEvaluationManager : MonoBehaviour
         HandDetails handDet = new HandDetails();    // create new detail object to send for next
         List<Card> otherCards = new List<Card>();     // other card structure
 
-        // Needs at least five cards. The top card must be an ace, followed by the next four lower
-        // values in the same suit. Stepping the enum down by one assumes consecutive values. A
-        // repeated value among the top five ends the run.
-        if(evaluatingCards[0].CardValue == Utils.VALUE.ACE)
+        // Needs at least five cards. Each ace, from the top, is tried in turn: it must be followed
+        // by the next four lower values in its suit, found anywhere among the cards. Stepping the
+        // enum down by one assumes consecutive values. A missing value ends that ace's run.
+        for(int a=0;a < evaluatingCards.Count && counter < 5 && evaluatingCards[a].CardValue == Utils.VALUE.ACE;a++)
         {
-        	counter++;
-        	Utils.SUIT CardSuit = evaluatingCards[0].CardSuit;
-        	Utils.VALUE rankValue = evaluatingCards[0].CardValue;
-            totalValue = totalValue + (int)rankValue;
-            otherCards.Add(evaluatingCards[0]);
+        	counter=1;
+        	Utils.SUIT CardSuit = evaluatingCards[a].CardSuit;
+        	Utils.VALUE rankValue = evaluatingCards[a].CardValue;
+            totalValue = (int)rankValue;
+            otherCards.Clear();
+            otherCards.Add(evaluatingCards[a]);
             for(int i=1;i <=4;i++)
             {
             	rankValue = (Utils.VALUE)((int)rankValue-1);
                 totalValue = totalValue+(int)rankValue;
-            	if(evaluatingCards[i].CardValue == rankValue && evaluatingCards[i].CardSuit == CardSuit)
+                Card next = evaluatingCards.Find(c => c.CardValue == rankValue && c.CardSuit == CardSuit);
+            	if(next != null)
             	{
-                    otherCards.Add(evaluatingCards[i]);
+                    otherCards.Add(next);
             		counter++;
             	}
             	else{break;}
@@ -180,7 +182,7 @@ public class HandEvaluationManager : MonoBehaviour
 	//Check for player sstraight flash and return total sum
 	public bool CheckStraightFlash(List<Card> evaluatingCards)
 	{
-		evaluatingCards = SortEvaluatedCards(evaluatingCards);
+		evaluatingCards.Sort((a, b) => a.CardSuit != b.CardSuit ? a.CardSuit.CompareTo(b.CardSuit) : b.CardValue.CompareTo(a.CardValue));
         
         int counter=0;
         int totalValue = 0;
@@ -194,9 +196,9 @@ public class HandEvaluationManager : MonoBehaviour
     	Utils.VALUE rankValue = evaluatingCards[0].CardValue;
         totalValue = totalValue + (int)rankValue;
         otherCards.Add(evaluatingCards[0]);
-        // Scans the descending list for five consecutive values in one suit. Any card that breaks
-        // value or suit restarts the run from itself. A run from value r totals 5r-10; for
-        // example, r=9 gives 9+8+7+6+5 = 35.
+        // Scans the list, grouped by suit and descending by value within each suit, for five
+        // consecutive values in one suit. Any card that breaks value or suit restarts the run from
+        // itself. A run from value r totals 5r-10; for example, r=9 gives 9+8+7+6+5 = 35.
         for(int i=1;i < evaluatingCards.Count;i++)
         {
         	rankValue = (Utils.VALUE)((int)rankValue-1);

@@ -107,7 +107,7 @@ public class PlayerManager : Photon.MonoBehaviour
         WWWForm form = new WWWForm();
         form.AddField("user_id", LeaderboardManager._instance.uid);
         form.AddField("chips", playerTotalChips);
-        www = new WWW(playerChipsUpdateAPI, form);
+        WWW www = new WWW(playerChipsUpdateAPI, form);
         yield return www;
         if (www.error == null)
         {
@@ -120,7 +120,7 @@ public class PlayerManager : Photon.MonoBehaviour
         WWWForm form = new WWWForm();
         form.AddField("user_id", uId);
         form.AddField("chips", chips);
-        www = new WWW(playerChipsAddAPI, form);
+        WWW www = new WWW(playerChipsAddAPI, form);
         yield return www;
         if (www.error == null)
         {
@@ -458,7 +458,7 @@ public class PlayerManager : Photon.MonoBehaviour
         {
             PlayerClass masterClient = null;
             int indexNum = 0;
-            int lowest = -1;
+            int lowest = int.MaxValue;
             for (int i = 0; i < AllPlayers.Count; i++)
             {
                 PlayerClass toCheckPlayer = AllPlayers[i].GetComponent<PlayerClass>();

@@ -10,6 +10,7 @@ public class PlayerRoleButtonManager : MonoBehaviour {
 
 	public static PlayerRoleButtonManager Instance;
 	public GameObject[] playerRoleButtons;
+	IEnumerator moveButton;
 
 	private void Awake () {
 		Instance = this;
@@ -33,7 +34,10 @@ public class PlayerRoleButtonManager : MonoBehaviour {
 			player.GetComponent<PlayerClass> ().playerRoleButtonTransform = player.GetComponent<PlayerClass> ().playerSeat.Find ("ButtonPosition");
 		}
 		if (roleIndex == 0) {
-			StartCoroutine (MoveButtonToPlayer (playerRoleButtons [roleIndex], player.GetComponent<PlayerClass> ().playerRoleButtonTransform.position));
+			if (moveButton != null)
+				StopCoroutine (moveButton);
+			moveButton = MoveButtonToPlayer (playerRoleButtons [roleIndex], player.GetComponent<PlayerClass> ().playerRoleButtonTransform.position);
+			StartCoroutine (moveButton);
 		}
 	}
 

@@ -62,7 +62,7 @@ public class ScrollerSnap : MonoBehaviour {
 
         float newX = Mathf.Lerp(scrollContent.GetComponent<RectTransform>().anchoredPosition.x, xOffsets[currentItemIndex], Time.deltaTime * 10f);
 
-        if (Mathf.Abs(newX - scrollContent.GetComponent<RectTransform>().anchoredPosition.x) < 5f) {
+        if (Mathf.Abs(xOffsets[currentItemIndex] - newX) < 5f) {
             scrollToTargetPosition = false;
             GetComponent<ScrollRect>().StopMovement();
         }

@@ -558,7 +558,7 @@ public class TournamentManager : MonoBehaviour {
     {
         WWWForm form = new WWWForm();
 
-        form.AddField("user_id", 1);
+        form.AddField("user_id", LeaderboardManager._instance.uid);
         form.AddField("room_id", 1);
         form.AddField("t_name", tournamentName.text.Trim());
         form.AddField("t_desc", tournamentDescription.text.Trim());

@@ -6,6 +6,8 @@ public class UIPage : MonoBehaviour {
     public AnimationClip pageExitAnimation;
 
     public void OnPageEnter() {
+        // An exit still waiting for its animation must not disable the page entered again.
+        StopAllCoroutines();
         if (anim != null && pageEntryAnimation != null) {
             anim.Play(pageEntryAnimation.name);
         }

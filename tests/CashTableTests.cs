@@ -46,6 +46,12 @@ public class CashTableTests : IClassFixture<Servers>
         }
     }
 
+    // The turns the master has started since the table was last rearranged for a new hand.
+    static List<string> TurnStarts(string logged)
+    {
+        return logged.Substring(Math.Max(0, logged.LastIndexOf("RearrangePlayers"))).Split('\n').Where(l => l.Contains("SendStartTurnCommandToAll")).ToList();
+    }
+
     internal static List<string> Names(List<string> shown)
     {
         return shown.Where(l => l.StartsWith("text Canvas/PlayerHolder/") && l.Contains("/Name: ")).Select(l => l.Substring(l.IndexOf("/Name: ") + 7)).OrderBy(n => n).ToList();
@@ -169,6 +175,10 @@ public class CashTableTests : IClassFixture<Servers>
         using (Player carol = Sit(servers, "cath"))
         {
             carol.Until(shown => Names(shown).Count == 3 && shown.Any(l => l.Contains("/HoleCard1/")), "carol dealt in", 30);
+            // The master starts the first turn of the three players' hand once, then the next.
+            Func<List<string>> starts = () => TurnStarts(TournamentTests.Logged(alice));
+            alice.Until(shown => starts().Count >= 2, "two turns of the hand");
+            Assert.NotEqual(starts()[0], starts()[1]);
             Leave(alice);
             Assert.DoesNotContain(alice.WaitFor("page MainMenuPanel"), l => l.StartsWith(Table));
 
@@ -191,6 +201,7 @@ public class CashTableTests : IClassFixture<Servers>
         Application.logMessageReceived += keep;
 
         Game.Do("click MainMenuPanel/InviteButton");
+        Assert.True(Game.Find<Transform>("Friend1/Content").gameObject.activeInHierarchy);
         Game.Do("click Friend1/InviteButton");
         Game.Do("click Friend2/InviteButton");
         Application.logMessageReceived -= keep;

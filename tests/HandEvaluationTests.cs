@@ -30,7 +30,10 @@ public class HandEvaluationTests
 
     [Theory]
     [InlineData("AH KH", "QH JH TH 2C 3D", "ROYAL_FLUSH")]
+    [InlineData("AH KS", "KH QH JH TH 2C", "ROYAL_FLUSH")]
+    [InlineData("AH AS", "KH QH JH TH 2C", "ROYAL_FLUSH")]
     [InlineData("9S 8S", "7S 6S 5S 2C 3D", "STRAIGHT_FLUSH")]
+    [InlineData("9H 8S", "8H 7H 6H 5H 2C", "STRAIGHT_FLUSH")]
     [InlineData("7C 7D", "7H 7S KD 2C 3D", "FOUR_OF_A_KIND")]
     [InlineData("9C 9D", "9H 4S 4D 2C KD", "FULL_HOUSE")]
     [InlineData("AD 9D", "7D 4D 2D KC 3S", "FLUSH")]

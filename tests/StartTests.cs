@@ -117,8 +117,9 @@ public class StartTests : IClassFixture<Servers>
         Game.Do("click PokerWarTransform");
         Game.Until(() => !scroller.scrollToTargetPosition);
 
+        // At sixty frames a second, as a device runs the menu.
         Game.Do("click " + item);
-        Game.Until(() => !scroller.scrollToTargetPosition);
+        Game.Until(() => !scroller.scrollToTargetPosition, deltaTime: 1f / 60);
         Assert.InRange(scroller.scrollContent.GetComponent<RectTransform>().anchoredPosition.x, scroller.xOffsets[index] - 5f, scroller.xOffsets[index] + 5f);
         Assert.False(Shown(panel));
 

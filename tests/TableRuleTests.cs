@@ -99,6 +99,26 @@ public class TableRuleTests
     }
 
     [Theory]
+    [InlineData("KH 3C", "KD 3D", "QC QD", "KS AD 7C 4H 2S")]
+    [InlineData("AC 4C", "AD 4D", "QH JH", "KS KD 8H 3S 2D")]
+    public void AHandBeatenAtOneTieBreakIsLeftOutOfTheNext(string firstHole, string secondHole, string thirdHole, string community)
+    {
+        PlayerClass first = Sit(900, firstHole);
+        PlayerClass second = Sit(900, secondHole);
+        PlayerClass third = Sit(900, thirdHole);
+        PotManager.instance.CreateANewPot();
+        Bet(first, 100);
+        Bet(second, 100);
+        Bet(third, 100);
+
+        ShowDown(community, first, second, third);
+
+        Assert.Equal(1050, first.playerAccountManager.totalAvailableChips);
+        Assert.Equal(1050, second.playerAccountManager.totalAvailableChips);
+        Assert.Equal(900, third.playerAccountManager.totalAvailableChips);
+    }
+
+    [Theory]
     [InlineData(new[] { 100, 100, 100 }, -1, true)]
     [InlineData(new[] { 100, 100, 50 }, -1, false)]
     [InlineData(new[] { 100, 100, 50 }, 2, true)]

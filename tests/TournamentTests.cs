@@ -121,7 +121,7 @@ public class TournamentTests : IClassFixture<Servers>
         }
     }
 
-    static string Logged(Player player)
+    internal static string Logged(Player player)
     {
         using (StreamReader log = new StreamReader(new FileStream(player.log, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
         {

@@ -39,6 +39,11 @@ namespace UnityEngine
         }
     }
 
+    // Nothing is drawn, so no renderer ever becomes visible.
+    public class Renderer : Component
+    {
+    }
+
     public class AnimationClip : Object
     {
         public float length = 1f;
