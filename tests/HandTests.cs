@@ -73,11 +73,12 @@ public class HandTests : IClassFixture<Servers>
         return shown;
     }
 
+    // At twice real time, as the showdown shows for two game seconds before the table resets.
     [Fact]
     public void AHandPlaysFromTheDealThroughTheShowdownToTheNextHand()
     {
-        using (Player ada = CashTableTests.Sit(servers, "ada", 2, 5f))
-        using (Player bo = CashTableTests.Sit(servers, "bo", 2, 5f))
+        using (Player ada = CashTableTests.Sit(servers, "ada", 2, 2f))
+        using (Player bo = CashTableTests.Sit(servers, "bo", 2, 2f))
         {
             Func<List<string>, bool> blinds = s => Turn(s, "ada") && s.Count(l => l.Contains("/BettingChips/AmountText: ")) == 2;
             List<string> atAda = ada.Until(blinds, "the blinds");
