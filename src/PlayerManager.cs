@@ -13,7 +13,6 @@ public class PlayerManager : Photon.MonoBehaviour
 
     private string playerChipsUpdateAPI = LogInManager.serverPath + "updateChips";
     private string playerChipsAddAPI = LogInManager.serverPath + "add_tournament_chips";
-    private WWW www;
 
     public List<GameObject> AllPlayers;
     public List<GameObject> AllPlayersBackup;
