@@ -5,7 +5,7 @@ using LitJson;
 using UnityEngine;
 using Xunit;
 
-// Sign-up, log-in and what follows it from the game server (issue 4).
+// Sign-up, log-in and what follows it from the game server.
 public class AccountTests : IClassFixture<Servers>
 {
     static int users;

@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The cash table (issue 5): connecting, joining a table for a buy-in, chat, leaving. Players are
+// The cash table: connecting, joining a table for a buy-in, chat, leaving. Players are
 // starts run as their own processes at one table; what each table shows is read with show.
 public class CashTableTests : IClassFixture<Servers>
 {

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// Hands at a cash table (issue 6), played by starts run as their own processes; each table is
+// Hands at a cash table, played by starts run as their own processes; each table is
 // read with show. The first player to sit is the dealer of the first hand: heads-up the dealer
 // posts the small blind and acts first before the flop, last after it.
 public class HandTests : IClassFixture<Servers>

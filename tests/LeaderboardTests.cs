@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The leaderboard (issue 4), on servers holding other players' records.
+// The leaderboard, on servers holding other players' records.
 public class LeaderboardTests : IClassFixture<LeaderboardTests.Records>
 {
     public class Records : Servers

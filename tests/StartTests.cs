@@ -5,7 +5,7 @@ using Host;
 using UnityEngine;
 using Xunit;
 
-// The start's scenes before login (issue 3): preloader, login panels, settings, main menu, shop.
+// The start's scenes before login: preloader, login panels, settings, main menu, shop.
 public class StartTests : IClassFixture<Servers>
 {
     readonly Servers servers;

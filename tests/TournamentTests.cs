@@ -8,7 +8,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-// Player-hosted tournaments and their replays (issue 7), listed by the game server and played in
+// Player-hosted tournaments and their replays, listed by the game server and played in
 // a room of the room server: starts run as their own processes where players meet, the start in
 // the test process where one player is enough.
 public class TournamentTests : IClassFixture<Servers>
