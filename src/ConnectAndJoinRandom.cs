@@ -260,7 +260,7 @@ public class ConnectAndJoinRandom : Photon.MonoBehaviour
         // gives the key "autoRandom500" with value 1.
         RoomOptions _roomOptions = new RoomOptions()
         {
-            MaxPlayers = 9,
+            MaxPlayers = Utils.MAX_CHAIR,
             IsVisible = true,
             IsOpen = true,
             CustomRoomProperties = new ExitGames.Client.Photon.Hashtable() { { "autoRandom" + PlayerManager.Instance.buyInAmount, 1 } },
@@ -552,7 +552,7 @@ public class ConnectAndJoinRandom : Photon.MonoBehaviour
         // The key and value must match the room properties set in OnPhotonRandomJoinFailed, or
         // rooms with the same buy-in will not be found.
         Hashtable matchingProperties = new Hashtable() { { "autoRandom" + PlayerManager.Instance.buyInAmount, 1 } };
-        bool status = PhotonNetwork.JoinRandomRoom(matchingProperties, 9, MatchmakingMode.FillRoom, null, null, null);
+        bool status = PhotonNetwork.JoinRandomRoom(matchingProperties, Utils.MAX_CHAIR, MatchmakingMode.FillRoom, null, null, null);
         Debug.Log("Status :- " + status);
 
         // The loading panel and timeout are shown only if the join request was sent.

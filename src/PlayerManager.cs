@@ -187,10 +187,10 @@ public class PlayerManager : Photon.MonoBehaviour
 
                 if (sequenceID < mySequence)
                 {
-                    AllPlayers[i].transform.position = playerHolder[9 - (mySequence - sequenceID)].transform.position;
-                    playerHolder[9 - (mySequence - sequenceID)].gameObject.SetActive(true);
-                    player.mySeatIndex = 9 - (mySequence - sequenceID);
-                    player.playerSeat = playerHolder[9 - (mySequence - sequenceID)];
+                    AllPlayers[i].transform.position = playerHolder[MAX_CHAIR - (mySequence - sequenceID)].transform.position;
+                    playerHolder[MAX_CHAIR - (mySequence - sequenceID)].gameObject.SetActive(true);
+                    player.mySeatIndex = MAX_CHAIR - (mySequence - sequenceID);
+                    player.playerSeat = playerHolder[MAX_CHAIR - (mySequence - sequenceID)];
                 }
                 else
                 {

@@ -98,7 +98,7 @@ public class TournamentManager : MonoBehaviour {
 
         tournamentContent = Resources.Load<GameObject>("TournamentContent");
 
-        InitializeDropDownList(drpMaxPlayers, 2, 9, 1);
+        InitializeDropDownList(drpMaxPlayers, 2, Utils.MAX_CHAIR, 1);
         InitializeDropDownList(drpGameTime, minGamePlayTime, maxGamePlayTime, 20, " Min");
         InitializeDropDownList(drpPrepTime, minPrepTime, maxPrepTime, 5, " Min");
 
