@@ -16,14 +16,12 @@ public class ChatCardManager : MonoBehaviour {
             break;
             case Utils.SUIT.DIAMONDS: {
                 allChatCard[index].suit.sprite = allSuitImage[1];
-                Color c = new Color(0.7374f, 0f, 0f);
-                allChatCard[index].value.color = c;
+                allChatCard[index].value.color = new Color(0.7374f, 0f, 0f);
             }
             break;
             case Utils.SUIT.HEARTS: {
                 allChatCard[index].suit.sprite = allSuitImage[2];
-                Color c = new Color(0.7374f, 0f, 0f);
-                allChatCard[index].value.color = c;
+                allChatCard[index].value.color = new Color(0.7374f, 0f, 0f);
             }
             break;
             case Utils.SUIT.SPADES: {

@@ -117,7 +117,7 @@ public class ChatManager : Photon.MonoBehaviour
         if (withImage)
         {
             string[] arSplit = data.Split(","[0]);
-            ChatCardManager card = ((GameObject)Instantiate(chatCards)).GetComponent<ChatCardManager>();
+            ChatCardManager card = Instantiate(chatCards).GetComponent<ChatCardManager>();
             card.transform.SetParent(txtMessageContent.transform);
             card.transform.localScale = Vector3.one;
             RectTransform cardRect = card.GetComponent<RectTransform>();

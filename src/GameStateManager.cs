@@ -503,8 +503,7 @@ public class GameStateManager : MonoBehaviour ,IPunObservable {
         {
             PlayerTurnCompleted(ID);
         }
-        var player = PlayerInfo.instance.thisPlayer.GetComponent<ActionManager>();
-        player.ManageCommandButtonStatus(false);
+        PlayerInfo.instance.thisPlayer.GetComponent<ActionManager>().ManageCommandButtonStatus(false);
     }
 
     [PunRPC]

@@ -168,8 +168,7 @@ public class PotManager : MonoBehaviour {
     /// When Player Is Win,Animating Chips From Pot To The Winner Player.  
     /// </summary>  
     public void GetAllChips(GameObject winner) {
-        ChipsAnimation c = GetAWinnerChipsFromPool().GetComponent<ChipsAnimation>();
-        c.MoveTowardsWinner(winner.transform);
+        GetAWinnerChipsFromPool().GetComponent<ChipsAnimation>().MoveTowardsWinner(winner.transform);
     }
 
     /// <summary>  

@@ -67,7 +67,6 @@ public class ScrollerSnap : MonoBehaviour {
             GetComponent<ScrollRect>().StopMovement();
         }
 
-        Vector3 temp = new Vector3(newX, 0f, 0f);
-        scrollContent.GetComponent<RectTransform>().anchoredPosition = temp;
+        scrollContent.GetComponent<RectTransform>().anchoredPosition = new Vector3(newX, 0f, 0f);
     }
 }
