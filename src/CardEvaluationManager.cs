@@ -145,21 +145,21 @@ public class CardEvaluationManager : MonoBehaviour
     /// <param name="highestHandHolders"></param>
     public void CheckForHighestCard(List<PlayerClass> highestHandHolders)
     {
-        PlayerClass[] arBestSum = new PlayerClass[highestHandHolders.Count];
-        arBestSum = SortPlayersByCondition(highestHandHolders, arBestSum, "highestcard");
-        int highestCard = arBestSum[0].playerhand._BestHandDetails.highestCard;
-        int ppCounterOfContinuousSumOfHand = 0;
+        PlayerClass[] arHighestCard = new PlayerClass[highestHandHolders.Count];
+        arHighestCard = SortPlayersByCondition(highestHandHolders, arHighestCard, "highestcard");
+        int highestCard = arHighestCard[0].playerhand._BestHandDetails.highestCard;
+        int ppCounterOfSameHighestCard = 0;
         foreach (PlayerClass player in highestHandHolders)
         {
             if (player.playerhand._BestHandDetails.highestCard == highestCard)
             {
-                ppCounterOfContinuousSumOfHand += 1;
+                ppCounterOfSameHighestCard += 1;
 
             }
         }
-        if (ppCounterOfContinuousSumOfHand == 1)
+        if (ppCounterOfSameHighestCard == 1)
         {
-            DeclareWinnerForCurrentPot(arBestSum[0]);
+            DeclareWinnerForCurrentPot(arHighestCard[0]);
         }
         else
         {

@@ -366,7 +366,7 @@ public class ConnectAndJoinRandom : Photon.MonoBehaviour
     }
 
     /// <summary>Called when a remote player left the room or became inactive. Check otherPlayer.isInactive.</summary>
-    public virtual void OnPhotonPlayerDisconnected(PhotonPlayer p)
+    public virtual void OnPhotonPlayerDisconnected(PhotonPlayer otherPlayer)
     {
         Debug.Log("Disconnected");
 
@@ -396,7 +396,7 @@ public class ConnectAndJoinRandom : Photon.MonoBehaviour
 
         // If the leaving player was the master client, the new master broadcasts its own view
         // owner ID through the server, so every client receives it in the same order.
-        if (p.ID == PlayerInfo.instance.thisPlayer.masterClientID) {
+        if (otherPlayer.ID == PlayerInfo.instance.thisPlayer.masterClientID) {
             isMasterClientSwitch = true;
             if (PhotonNetwork.isMasterClient) {
                 GameStateManager.instance.gameObject.GetComponent<PhotonView> ().RPC ("NewMasterClientAssigned", PhotonTargets.AllViaServer, PlayerInfo.instance.thisPlayer.GetComponent<PhotonView> ().ownerId);
@@ -407,7 +407,7 @@ public class ConnectAndJoinRandom : Photon.MonoBehaviour
         {
             isMasterClientSwitch = false;
         }
-        PlayerClass leftPlayer = PlayerManager.Instance.GetPlayerByID(p.ID, "AccountID").GetComponent<PlayerClass>();
+        PlayerClass leftPlayer = PlayerManager.Instance.GetPlayerByID(otherPlayer.ID, "AccountID").GetComponent<PlayerClass>();
         if (leftPlayer != null && leftPlayer.pRole == Utils.PlayerRole.DEALER)
         {
             PlayerRoleButtonManager.Instance.ActivateBlindButtons(false);
@@ -417,7 +417,7 @@ public class ConnectAndJoinRandom : Photon.MonoBehaviour
         if (!PlayerInfo.instance.thisPlayer.isJoined || (GameStateManager.instance.isTournament && TournamentManager._instance.tournamentTimerController.tournamentPrepTime > 0))
         {
 
-            PlayerManager.Instance.RemovePlayer(p.ID);
+            PlayerManager.Instance.RemovePlayer(otherPlayer.ID);
             // Local player arrange
             // Remote player arrange
             if (GameStateManager.instance.eCurrentState != Utils.GameStateMachine.ROUND_IN_PROGRESS)
@@ -464,17 +464,17 @@ public class ConnectAndJoinRandom : Photon.MonoBehaviour
             int lastTurnPlayerSequenceID = PlayerManager.Instance.GetLastTurnPlayerID("SequenceID");
             int lastTurnPlayerAccountID = PlayerManager.Instance.GetLastTurnPlayerID("AccountID");
             List<GameObject>  arrangedPlayers = PlayerManager.Instance.GetAllJoinedPlayers();
-            int todayTurn = TurnManager.Instance.currentTurnNumber;
+            int currentTurn = TurnManager.Instance.currentTurnNumber;
 
             // An out-of-range turn index falls back to the first seat. For example, with 3 joined
             // players, turn 3 becomes 0.
-            if (todayTurn >= arrangedPlayers.Count) {
-                todayTurn = 0;
+            if (currentTurn >= arrangedPlayers.Count) {
+                currentTurn = 0;
             }
-            int todayTurnPlayerSequenceID = arrangedPlayers[todayTurn].GetComponent<PlayerClass>().SequenceID;
+            int currentTurnPlayerSequenceID = arrangedPlayers[currentTurn].GetComponent<PlayerClass>().SequenceID;
 
             // Always to be done
-            PlayerManager.Instance.RemovePlayer(p.ID);
+            PlayerManager.Instance.RemovePlayer(otherPlayer.ID);
 
             // MasterClient only contributions
             if (PhotonNetwork.isMasterClient && GameStateManager.instance.eCurrentState == Utils.GameStateMachine.ROUND_IN_PROGRESS && leftPlayer != null)
@@ -492,7 +492,7 @@ public class ConnectAndJoinRandom : Photon.MonoBehaviour
                 }
 
                 // Remote player turn shift
-                if (!PlayerManager.Instance.CheckIfPlayerWithGivenIDExists(lastTurnPlayerAccountID) || leftPlayer.SequenceID == todayTurnPlayerSequenceID || lastTurnPlayerSequenceID == todayTurnPlayerSequenceID)
+                if (!PlayerManager.Instance.CheckIfPlayerWithGivenIDExists(lastTurnPlayerAccountID) || leftPlayer.SequenceID == currentTurnPlayerSequenceID || lastTurnPlayerSequenceID == currentTurnPlayerSequenceID)
                 {
                     TurnManager.Instance.currentTurnNumber--;
                     if (TurnManager.Instance.currentTurnNumber < 0)

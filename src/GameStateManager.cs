@@ -389,9 +389,9 @@ public class GameStateManager : MonoBehaviour ,IPunObservable {
     }
 
     [PunRPC]
-    public void SetTurnCountForAll(int turnNumber)
+    public void SetTurnCountForAll(int turnCount)
     {
-        TurnManager.Instance.SetTurnCount(turnNumber);
+        TurnManager.Instance.SetTurnCount(turnCount);
     }
 
     [PunRPC]

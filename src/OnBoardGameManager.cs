@@ -34,7 +34,7 @@ public class OnBoardGameManager : MonoBehaviour
 
     public bool CheckIfAllBetAmountEqual()
     {
-        int notEqualAmountCount = 0;
+        int equalAmountCount = 0;
         int hightestBettingPlayerIndex = 0;
         List<GameObject> allPlayerWithCards = PlayerManager.Instance.GetPlayerWithNoFold();
 
@@ -66,20 +66,20 @@ public class OnBoardGameManager : MonoBehaviour
                 {
                     if (allPlayerWithCards[i].GetComponent<InGameChipManager>().currentChipsCountOnTable > 0)
                     {
-                        notEqualAmountCount++;
+                        equalAmountCount++;
                     }
                 }
                 else
                 {
                     if (allPlayerWithCards[i].GetComponent<InGameChipManager>().currentChipsCountOnTable == allPlayerWithCards[hightestBettingPlayerIndex].GetComponent<InGameChipManager>().currentChipsCountOnTable)
                     {
-                        notEqualAmountCount++;
+                        equalAmountCount++;
                     }
                 }
             }
         }
 
-        if (notEqualAmountCount > 0)
+        if (equalAmountCount > 0)
         {
             List<GameObject> playerPossibility = new List<GameObject>();
             for (int i = 0; i < PlayerManager.Instance.GetPlayerWithNoFold().Count; i++)
@@ -97,7 +97,7 @@ public class OnBoardGameManager : MonoBehaviour
                     playerPossibility.Add(PlayerManager.Instance.GetPlayerWithNoFold()[i]);
                 }
             }
-            if (notEqualAmountCount == playerPossibility.Count - 1)
+            if (equalAmountCount == playerPossibility.Count - 1)
             {
                 areAllBetAmountEqual = true;
             }
@@ -107,7 +107,7 @@ public class OnBoardGameManager : MonoBehaviour
             }
         }
 
-        if(notEqualAmountCount == 0)
+        if(equalAmountCount == 0)
         {
             if (PlayerManager.Instance.GetPlayerWithNoFold().Count == 1)
             {

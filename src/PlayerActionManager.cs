@@ -144,7 +144,7 @@ public class PlayerActionManager : ActionManager
                 // 100 and the next lower stake 40, it is 160.
                 if (buttonName == "RAISE" || buttonName == "Re-RAISE")
                 {
-                    int temp = GetDifferenceBetweenLastTwoHighestRaise();
+                    int lastRaiseDifference = GetDifferenceBetweenLastTwoHighestRaise();
                     raiseMaxAmount = playerAccount.totalAvailableChips;
 
                     if (GameStateManager.instance.isTournament)
@@ -158,7 +158,7 @@ public class PlayerActionManager : ActionManager
 
                     // When the gap is half a big blind, only the blinds have been posted. With
                     // blinds 10/20, the gap is 10, so the minimum raise is 20 + 20 = 40.
-                    if (temp == raiseBigBlindAmount / 2)
+                    if (lastRaiseDifference == raiseBigBlindAmount / 2)
                     {
                         raiseMinAmount = OnBoardGameManager.Instance.highestBetAmount + raiseBigBlindAmount;
                     }
@@ -521,7 +521,7 @@ public class PlayerActionManager : ActionManager
         if (PlayerManager.Instance.GetActivePlayer().Contains(PlayerInfo.instance.thisPlayer.gameObject))
         {
             // Worked out before the turn checks. That value is what gets sent.
-            int temp = CallAmount();
+            int amountToCall = CallAmount();
             if (PlayerInfo.instance.IsMyTurn && GetComponent<PlayerTurn>().isMyTurn && !PlayerInfo.instance.isPlayerTurnDone)
             {
                 if (PlayerInfo.instance.isAutomaticCallDone || callingFromAuto)
@@ -542,7 +542,7 @@ public class PlayerActionManager : ActionManager
                     GameplayUI.instance.RaiseAmountSlider.gameObject.SetActive(false);
                     isRaiseSliderOpen = false;
                     player.isTurnCompleted = true;
-                    base.Call(PlayerInfo.instance.thisPlayer.SequenceID, temp);
+                    base.Call(PlayerInfo.instance.thisPlayer.SequenceID, amountToCall);
                     return;
                 }
             }
@@ -564,7 +564,7 @@ public class PlayerActionManager : ActionManager
     /// </summary>
     public override void Raise(int ID = 0, string actionName = "Raise", int raiseAmount = 0)
     {
-        int temp = 0;
+        int chipsAmount = 0;
         // Set before the switch so the blind cases below read the current tournament bet.
         if (actionName == "SBlind")
         {
@@ -580,22 +580,22 @@ public class PlayerActionManager : ActionManager
                     case "SBlind":
                         if (GameStateManager.instance.isTournament)
                         {
-                            temp = TournamentManager._instance.smallBlindAmount;
+                            chipsAmount = TournamentManager._instance.smallBlindAmount;
                         }
                         else
                         {
-                            temp = PlayerManager.Instance.smallBlindAmount;
+                            chipsAmount = PlayerManager.Instance.smallBlindAmount;
                         }
                         break;
 
                     case "BBlind":
                         if (GameStateManager.instance.isTournament)
                         {
-                            temp = TournamentManager._instance.smallBlindAmount * 2;
+                            chipsAmount = TournamentManager._instance.smallBlindAmount * 2;
                         }
                         else
                         {
-                            temp = PlayerManager.Instance.smallBlindAmount * 2;
+                            chipsAmount = PlayerManager.Instance.smallBlindAmount * 2;
                         }
                         break;
 
@@ -606,9 +606,9 @@ public class PlayerActionManager : ActionManager
                             // The amount is clamped to the stack. An amount equal to the stack is
                             // sent as "All In", so a slider value of 600 on a 500 stack goes out
                             // as an all-in for 500.
-                            temp = raiseChipsAmount <= playerAccount.totalAvailableChips ? raiseChipsAmount : playerAccount.totalAvailableChips;
+                            chipsAmount = raiseChipsAmount <= playerAccount.totalAvailableChips ? raiseChipsAmount : playerAccount.totalAvailableChips;
 
-                            if (temp != playerAccount.totalAvailableChips)
+                            if (chipsAmount != playerAccount.totalAvailableChips)
                                 actionName = OnBoardGameManager.Instance.anyBetInThisRoundYet ? "Raise" : "Bet";
                             else
                                 actionName = "All In";
@@ -619,7 +619,7 @@ public class PlayerActionManager : ActionManager
                 }
 
                 PlayerInfo.instance.isPlayerTurnDone = true;
-                base.Raise(PlayerInfo.instance.thisPlayer.SequenceID, actionName, temp);
+                base.Raise(PlayerInfo.instance.thisPlayer.SequenceID, actionName, chipsAmount);
             }
         }
     }
@@ -656,10 +656,10 @@ public class PlayerActionManager : ActionManager
         // Integer division drops the remainder, so slot 24 can fall short of the maximum and slot
         // 25 covers the gap. When slot 5 is already capped, this is 0 and slots 6 to 24 stay at
         // the maximum.
-        int tempDiff = (raiseMaxAmount - sliderValues[5]) / 20;
+        int stepAmount = (raiseMaxAmount - sliderValues[5]) / 20;
         for (int i = 6; i < 25; i++)
         {
-            sliderValues[i] = sliderValues[5] + ((i - 5) * tempDiff);
+            sliderValues[i] = sliderValues[5] + ((i - 5) * stepAmount);
 
             if (sliderValues[i] > raiseMaxAmount)
             {
@@ -693,20 +693,20 @@ public class PlayerActionManager : ActionManager
     /// </summary>
     public int GetDifferenceBetweenLastTwoHighestRaise()
     {
-        int temp = 0;
+        int nextLowerStake = 0;
         int difference = 0;
 
         for (int i = 0; i < PlayerManager.Instance.AllPlayers.Count; i++)
         {
             InGameChipManager playerChipManager = PlayerManager.Instance.AllPlayers[i].GetComponent<InGameChipManager>();
 
-            if (playerChipManager.currentChipsCountOnTable > 0 && playerChipManager.currentChipsCountOnTable > temp && playerChipManager.currentChipsCountOnTable < OnBoardGameManager.Instance.highestBetAmount)
+            if (playerChipManager.currentChipsCountOnTable > 0 && playerChipManager.currentChipsCountOnTable > nextLowerStake && playerChipManager.currentChipsCountOnTable < OnBoardGameManager.Instance.highestBetAmount)
             {
-                temp = playerChipManager.currentChipsCountOnTable;
+                nextLowerStake = playerChipManager.currentChipsCountOnTable;
             }
         }
 
-        difference = OnBoardGameManager.Instance.highestBetAmount - temp;
+        difference = OnBoardGameManager.Instance.highestBetAmount - nextLowerStake;
 
         return difference;
     }

@@ -32,10 +32,10 @@ public class ReplayManager : MonoBehaviour {
                 ReplayContent rc = Instantiate(replayContent).GetComponent<ReplayContent>();
                 rc.transform.SetParent(replayHolder, false);
                 rc.replayPath = allVideos[i];
-                string s = WriteData.GetVideoDetails(allVideos[i]);
-                rc.txtMatchName.text = s.Split('_')[0];
-                rc.txtMatchDate.text = "Date : " + s.Split('_')[1];
-                rc.txtChipsWon.text = "Chips Won : " + s.Split('_')[2];
+                string videoDetails = WriteData.GetVideoDetails(allVideos[i]);
+                rc.txtMatchName.text = videoDetails.Split('_')[0];
+                rc.txtMatchDate.text = "Date : " + videoDetails.Split('_')[1];
+                rc.txtChipsWon.text = "Chips Won : " + videoDetails.Split('_')[2];
             }
             searchingText.gameObject.SetActive(false);
         } else {

@@ -347,12 +347,12 @@ public class TournamentManager : MonoBehaviour {
 
     public string SecondToTimeString(int sec)
     {
-        int minus = sec / 60;
+        int minutes = sec / 60;
         sec = sec % 60;
-        int hours = minus / 60;
-        minus = minus % 60;
+        int hours = minutes / 60;
+        minutes = minutes % 60;
         string hourTime = hours == 0 ? string.Empty : hours.ToString() + "hour ";
-        string minTime = minus == 0 ? string.Empty : minus.ToString() + "min ";
+        string minTime = minutes == 0 ? string.Empty : minutes.ToString() + "min ";
         string secTime = sec == 0 ? string.Empty : sec.ToString() + "sec ";
 
         return hourTime + minTime + secTime;
@@ -496,14 +496,14 @@ public class TournamentManager : MonoBehaviour {
                     data.txtTName.text = dataLst[2][i]["tournament_name"].ToString();
                     data.txtTDesc.text = dataLst[2][i]["tournament_desc"].ToString();
                     data.txtTSDate.text = "Start Date :- " + dataLst[2][i]["start_date"].ToString();
-                    DateTime time13 = DateTime.ParseExact(dataLst[2][i]["start_time"].ToString(), "HH:mm:ss", CultureInfo.InvariantCulture);
-                    DateTime prepTime1 = DateTime.ParseExact(dataLst[2][i]["prep_time"].ToString(), "HH:mm:ss", CultureInfo.InvariantCulture);
-                    data.txtTSTime.text = "Start Time :- " + (time13).AddHours(prepTime1.Hour).AddMinutes(prepTime1.Minute).AddSeconds(prepTime1.Second).ToShortTimeString();
+                    DateTime tStartTime = DateTime.ParseExact(dataLst[2][i]["start_time"].ToString(), "HH:mm:ss", CultureInfo.InvariantCulture);
+                    DateTime tPrepTime = DateTime.ParseExact(dataLst[2][i]["prep_time"].ToString(), "HH:mm:ss", CultureInfo.InvariantCulture);
+                    data.txtTSTime.text = "Start Time :- " + (tStartTime).AddHours(tPrepTime.Hour).AddMinutes(tPrepTime.Minute).AddSeconds(tPrepTime.Second).ToShortTimeString();
                     data.txtTLength.text = "Length :- " + dataLst[2][i]["tournament_time"].ToString();
                     data.txtTCost.text = "Buy-in :- " + dataLst[2][i]["tournament_cost"].ToString();
                     data.buyIn = int.Parse(dataLst[2][i]["tournament_cost"].ToString());
-                    DateTime time12 = DateTime.ParseExact(dataLst[2][i]["tournament_time"].ToString(), "HH:mm:ss", CultureInfo.InvariantCulture);
-                    data.gamePlayTime = (time12.Hour * 60) + time12.Minute;
+                    DateTime tLength = DateTime.ParseExact(dataLst[2][i]["tournament_time"].ToString(), "HH:mm:ss", CultureInfo.InvariantCulture);
+                    data.gamePlayTime = (tLength.Hour * 60) + tLength.Minute;
                     data.password = dataLst[2][i]["tournament_password"].ToString();
                     data.tPassword = dataLst[2][i]["tournament_password"].ToString();
                     data.txtCharity.text = "Charity :- " + dataLst[2][i]["charity_amnt"].ToString();
@@ -653,12 +653,12 @@ public class TournamentManager : MonoBehaviour {
             {
                 if (dataLst[2].Count != 0) //for join
                 {
-                    DateTime time13 = DateTime.ParseExact(dataLst[2]["start_time"].ToString(), "HH:mm:ss", CultureInfo.InvariantCulture);
-                    DateTime prepTime1 = DateTime.ParseExact(dataLst[2]["prep_time"].ToString(), "HH:mm:ss", CultureInfo.InvariantCulture);
-                    string startTime = (time13).AddHours(prepTime1.Hour).AddMinutes(prepTime1.Minute).AddSeconds(prepTime1.Second).ToShortTimeString();
+                    DateTime tStartTime = DateTime.ParseExact(dataLst[2]["start_time"].ToString(), "HH:mm:ss", CultureInfo.InvariantCulture);
+                    DateTime tPrepTime = DateTime.ParseExact(dataLst[2]["prep_time"].ToString(), "HH:mm:ss", CultureInfo.InvariantCulture);
+                    string startTime = (tStartTime).AddHours(tPrepTime.Hour).AddMinutes(tPrepTime.Minute).AddSeconds(tPrepTime.Second).ToShortTimeString();
 
-                    DateTime time12 = DateTime.ParseExact(dataLst[2]["tournament_time"].ToString(), "HH:mm:ss", CultureInfo.InvariantCulture);
-                    int gameTime = (time12.Hour * 60) + time12.Minute;
+                    DateTime tLength = DateTime.ParseExact(dataLst[2]["tournament_time"].ToString(), "HH:mm:ss", CultureInfo.InvariantCulture);
+                    int gameTime = (tLength.Hour * 60) + tLength.Minute;
 
                     if (
                         selectedTournament.txtTDesc.text != dataLst[2]["tournament_desc"].ToString()

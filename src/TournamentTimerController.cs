@@ -18,14 +18,14 @@ public class TournamentTimerController : Photon.MonoBehaviour,IPunObservable
         }
     }
 
-    public void StartTournamentPrepTimer(float t)
+    public void StartTournamentPrepTimer(float prepTime)
     {
         if (!photonView.isMine)
             return;
 
         if (!isPrepTimeStarted)
         {
-            tournamentPrepTime = t;
+            tournamentPrepTime = prepTime;
             isPrepTimeStarted = true;
             StartCoroutine("StartPrepTimer");
         }
@@ -57,21 +57,21 @@ public class TournamentTimerController : Photon.MonoBehaviour,IPunObservable
         }
     }
 
-    public void StartTournamentTimer(float t)
+    public void StartTournamentTimer(float gameTime)
     {
         if (!photonView.isMine)
             return;
 
         if (!isGameStarted)
         {
-            tournamentTime = t;
+            tournamentTime = gameTime;
             isGameStarted = true;
             StartCoroutine("StartGameTimer");
         }
     }
     IEnumerator StartGameTimer()
     {
-        int tTime = 0;
+        int lastIncrementSecond = 0;
 
         while (tournamentTime > 0)
         {
@@ -81,9 +81,9 @@ public class TournamentTimerController : Photon.MonoBehaviour,IPunObservable
 
             if (PhotonNetwork.isMasterClient)
             {
-                if ((int)tournamentTime != 0 && (int)tournamentTime % (60 * TournamentManager._instance.bettingIncrementTime) == 0 && tTime != (int)tournamentTime)
+                if ((int)tournamentTime != 0 && (int)tournamentTime % (60 * TournamentManager._instance.bettingIncrementTime) == 0 && lastIncrementSecond != (int)tournamentTime)
                 {
-                    tTime = (int)tournamentTime;
+                    lastIncrementSecond = (int)tournamentTime;
                     GameStateManager.instance.GetComponent<PhotonView>().RPC("SetBettingAmount", PhotonTargets.AllBufferedViaServer, TournamentManager._instance.tournamentBetAmount * 2);
                 }
 
