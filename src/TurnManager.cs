@@ -108,10 +108,10 @@ public class TurnManager : MonoBehaviour
         currentTurnNumber = turnNumber;
     }
 
-    public void SetTurnCount(int turnNumber)
+    public void SetTurnCount(int count)
     {
 
-        turnCount = turnNumber;
+        turnCount = count;
     }
 
 
